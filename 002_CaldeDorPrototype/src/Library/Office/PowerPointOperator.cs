@@ -1,0 +1,161 @@
+using System;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using CaldeDor.Prototype.Utility;
+
+namespace CaldeDor.Prototype.Library.Office
+{
+    public class PowerPointOperator : IDisposable
+    {
+        private dynamic powerPointApp;
+        private dynamic powerPointPre;
+        private string filePath;
+        private bool disposed;
+        private readonly string progID;
+        private const string officeComponentName = "PowerPoint";
+
+        public bool Disposed
+        {
+            get { return disposed; }
+        }
+
+        public delegate void PresentationBeforeCloseDel(object Pre, ref bool Cancel);
+        
+        public event PresentationBeforeCloseDel PresentationBeforeClose = delegate { };
+
+        public PowerPointOperator(string filePath, bool visible = false)
+        {
+            progID = OfficeArtisan.GetComponentProgID(officeComponentName);
+            this.filePath = filePath;
+            
+            if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOAC)
+            {
+                OfficeArtisan.DisableMicrosoftOfficeFileValidation(officeComponentName);
+                AlternateStreams.Delete(this.filePath);
+                AlternateStreams.Trust(this.filePath, officeComponentName);
+            }
+            
+            powerPointApp = Activator.CreateInstance(Type.GetTypeFromProgID(progID));
+            try
+            {
+                powerPointApp.Assistant.On = false;
+            }
+            catch
+            {
+            }
+
+            if (visible)
+            {
+                powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
+                0, -1);
+
+                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
+                    powerPointApp.Visible = true;
+            }
+            else
+            {
+                powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
+                0, 0);
+                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
+                    powerPointApp.Visible = false;
+            }
+        }
+
+        readonly Guid powerPointAppGuid = new Guid("914934C2-5A91-11CF-8700-00AA0060263B");
+
+        public void AddEvents()
+        {
+            if(PresentationBeforeClose != null)
+                ComEventsHelper.Combine(powerPointApp, powerPointAppGuid, 2025, PresentationBeforeClose);
+        }
+
+        public void RemoveEvents()
+        {
+            if (PresentationBeforeClose != null)
+            {
+                try
+                {
+                    ComEventsHelper.Remove(powerPointApp, powerPointAppGuid, 2025, PresentationBeforeClose);
+                }
+                catch
+                {
+                }
+            }
+        }
+        
+        ~PowerPointOperator()
+        {
+            Dispose(false);
+        }
+        
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        public void Dispose(bool disposing)
+        {
+            if(!disposed)
+            {
+                if(disposing)
+                {
+                    Close();
+                }
+                
+                if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOAC)
+                {
+                    AlternateStreams.UnTrust(filePath, officeComponentName);
+                }
+
+                powerPointPre = null;
+                powerPointApp = null;
+                disposed = true;
+            }
+        }
+        
+        public void Close()
+        {
+            try
+            {
+                powerPointApp.Quit();
+                Marshal.ReleaseComObject(powerPointApp);
+                GC.Collect();
+            }
+            catch
+            {
+            }
+        }
+
+        public string PowerPointToHtml()
+        {
+            var id = Cache.AddItem();
+            string fileName = Path.GetFileNameWithoutExtension(powerPointPre.FullName);
+
+            string strPath = id + fileName + ".files";
+            if (!Directory.Exists(strPath))
+            {
+                Directory.CreateDirectory(strPath);
+            }
+
+            int width = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideWidth) * 72 / 96);
+            int height = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideHeight) * 72 / 96);
+            int index = 0;
+
+            string strHtml = "<p>";
+            foreach (dynamic s in powerPointPre.Slides)
+            {
+                index++;
+                string str = strPath + "\\" + string.Format("page{0}.png", index);
+                s.Export(str, "png");
+                strHtml += string.Format("<img width=\"{0}\" height=\"{1}\" src=\"{2}\">", width, height, str.BitmapToBase64String());
+            }
+            strHtml += "</p>";
+
+            powerPointPre.Close();
+
+            return strHtml;
+        }
+    }
+}

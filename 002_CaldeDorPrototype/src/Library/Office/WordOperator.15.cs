@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+
+using CaldeDor.Prototype.Library.MathType;
+using CaldeDor.Prototype.Utility.Aspose;
+
+using cm = CaldeDor.Prototype.Library.Common;
+using wd = Aspose.Words;
+using mt = CaldeDor.Prototype.Utility.MathML;
+using eq = CaldeDor.Prototype.Library.MathType.EquationConverter;
+using tex = CaldeDor.Prototype.Library.LaTeX;
+using Aspose.Words.Fields;
+
+namespace CaldeDor.Prototype.Library.Office
+{
+    public partial class WordOperator : IDisposable
+    {
+        /// <summary>
+        /// 將公式域轉換為 MathML, 並以 Mustache 標記取代原公式
+        /// </summary>
+        private void WordFieldFormulaToMathMustache()
+        {          
+            foreach (dynamic field in wordDoc.Fields)
+            {
+                if (field.Type == 49) //公式域
+                if (field.Code.Text != null)
+                {
+                    WordFieldFormulaPreReplace(field);
+
+                    bool isComplete = false;
+                    int retryCount = 0;
+
+                    System.Threading.Thread.Sleep(80);
+
+                    while (isComplete == false && retryCount <= 5)
+                    {
+                        try                        
+                        {             
+                            field.Select();
+                            wordApp.Selection.Copy();
+
+                            using (EquationConverter wmf = new EquationConverter())
+                                if(wmf.Convert(new EquationInputClipboardEmbeddedObject(), new EquationOutputClipboardText("MathJax-MathML.tdl")))
+                                {
+                                    string mathML = mt.GetContent(mt.Clean(Clipboard.GetText()));
+                                    mathML = string.Format(MathTag, mathML, "inline");
+                                    mathML = WordFieldFormulaPostReplace(mathML).Replace("<mi>e</mi><mi>q</mi>", "");
+                                    string randomMustache = string.Format(MathMustache, MathDict.Count);
+
+
+                                    MathDict.Add(randomMustache, mathML);
+
+
+                                    wordApp.Selection.Delete();
+
+                                    wordApp.Selection.Font.EmphasisMark = 0;                                  
+                                    wordApp.Selection.Font.Underline = 0;
+                                    wordApp.Selection.Font.StrikeThrough = false;
+                                    wordApp.Selection.Font.DoubleStrikeThrough = false;
+                                    wordApp.Selection.Font.Subscript = false;
+                                    wordApp.Selection.Font.Superscript = false;
+                                    wordApp.Selection.TypeText(randomMustache);
+
+                                    isComplete = true;
+                                }                     
+                        }
+                        catch (Exception)
+                        {
+                        }
+
+                        retryCount++;
+                    }
+                }
+            }
+        }
+    }
+}

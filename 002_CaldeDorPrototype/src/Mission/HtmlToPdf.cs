@@ -1,0 +1,126 @@
+using CaldeDor.Prototype.Library.Office;
+using CaldeDor.Prototype.Utility;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace CaldeDor.Prototype.Mission
+{
+    /// <summary>
+    /// 任务：将HTML字符串转换成PDF文件
+    /// </summary>
+    public class HtmlToPdf: IMission
+    {
+        /// <summary>
+        /// 文件绝对路径
+        /// </summary>
+        public string FilePath { get; set; }
+        /// <summary>
+        /// HTML字符串
+        /// </summary>
+        public string Html { get; set; }
+
+        public event EventHandler<MissionCompleteEventArgs> OnMissionComplete = delegate { };
+
+        public HtmlToPdf()
+        {
+            FilePath = String.Empty;
+            Html = String.Empty;
+        }
+
+        public bool MissionCheckParam()
+        {
+            if (String.IsNullOrWhiteSpace(FilePath))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public void MissionStart()
+        {
+            try
+            {
+                if (!MissionCheckParam())
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "必要的参数未传或为空")
+                        ),
+                    });
+
+                    return;
+                }
+
+                if (!Misc.ValidFileNameChar(FilePath))
+                {
+                    FilePath = Misc.FilterFileNameChar(FilePath);
+                }
+
+                if (!FileFormat.IsFormat<PdfFormat>(FilePath))
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "文件格式错误")
+                        ),
+                    });
+
+                    return;
+                }
+
+                if (!Misc.ValidFileNameLength(FilePath, 255))
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", $"文件名长度超过{255}个字节")
+                        ),
+                    });
+
+                    return;
+                }
+
+                if (!OfficeArtisan.KingsoftOfficeInstalled && !OfficeArtisan.MicrosoftOfficeInstalled)
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")
+                        ),
+                    });
+
+                    return;
+                }
+
+                using (var wb = new WordOperator())
+                {
+                    wb.HtmlToPdf(FilePath, Html);
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Success,
+                        Data = new JObject(
+                            new JProperty("message", $"文件已保存到{FilePath}")
+                        ),
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionLog.Log(ex);
+
+                OnMissionComplete(this, new MissionCompleteEventArgs()
+                {
+                    Status = MissionStatus.Error,
+                    Data = new JObject(
+                            new JProperty("message", "内部错误")
+                        ),
+                });
+            }
+        }
+    }
+}

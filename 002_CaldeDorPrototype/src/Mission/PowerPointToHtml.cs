@@ -1,0 +1,127 @@
+using CaldeDor.Prototype.Library.Office;
+using CaldeDor.Prototype.Utility;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace CaldeDor.Prototype.Mission
+{
+    /// <summary>
+    /// PowerPoint转换为Html
+    /// </summary>
+    public class PowerPointToHtml : IMission
+    {
+        /// <summary>
+        /// 文件路径
+        /// </summary>
+        public string FilePath { get; set; }
+
+        /// <summary>
+        /// 任务完成事件
+        /// </summary>
+        public event EventHandler<MissionCompleteEventArgs> OnMissionComplete = delegate { };
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public PowerPointToHtml()
+            : base()
+        {
+            FilePath = String.Empty;
+        }
+
+        /// <summary>
+        /// 参数验证
+        /// </summary>
+        /// <returns></returns>
+        public bool MissionCheckParam()
+        {
+            //参数的有效性判断
+            if (String.IsNullOrWhiteSpace(FilePath))
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// 任务开始
+        /// </summary>
+        public void MissionStart()
+        {
+            try
+            {
+                //参数验证
+                if (!MissionCheckParam())
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                    });
+                    return;
+                }
+
+                if (!FileFormat.IsFormat<PowerPointFormat>(FilePath))
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(new JProperty("message", "文件格式错误"))
+                    });
+                    return;
+                }
+
+                if (Misc.IsFileIsUsed(FilePath))
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(new JProperty("message", $"{FilePath}文件已打开"))
+                    });
+                    return;
+                }
+
+                if (!Misc.ValidFileNameLength(FilePath, 255))
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(new JProperty("message", $"文件名长度超过{255}个字节"))
+                    });
+                    return;
+                }
+
+                if (!OfficeArtisan.KingsoftOfficeInstalled && !OfficeArtisan.MicrosoftOfficeInstalled)
+                {
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(new JProperty("message", $"Microsoft Office与Kingsoft Office均未安装"))
+                    });
+                    return;
+                }
+
+                using (PowerPointOperator powerPointOperator = new PowerPointOperator(FilePath, false))
+                {
+                    string html = powerPointOperator.PowerPointToHtml();
+                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Success,
+                        Data = new JObject(new JProperty("html", html))
+                    });
+                }
+            }
+            catch (Exception e)
+            {
+                ExceptionLog.Log(e);
+                OnMissionComplete(this, new MissionCompleteEventArgs()
+                {
+                    Status = MissionStatus.Error,
+                    Data = new JObject(new JProperty("message", $"内部错误"))
+                });
+            }
+        }
+    }
+}

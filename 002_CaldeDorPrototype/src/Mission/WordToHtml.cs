@@ -1,0 +1,172 @@
+using System;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using CaldeDor.Prototype.Library.Office;
+using CaldeDor.Prototype.Utility;
+
+namespace CaldeDor.Prototype.Mission
+{
+    /// <summary>
+    /// 使用Office组件，将Word文档转换为Html
+    /// </summary>
+    public class WordToHtml : IMission
+    {
+        #region 属性
+
+        public string FilePath { get; set; }
+
+        #endregion
+
+        #region 事件
+
+        public event EventHandler<MissionCompleteEventArgs> OnMissionComplete = (sender, e) => { };
+
+        #endregion
+
+        #region 构造函数
+
+        public WordToHtml()
+        {
+            FilePath = string.Empty;
+        }
+
+        #endregion
+
+
+        #region 方法
+
+        public bool MissionCheckParam()
+        {
+            if (string.IsNullOrWhiteSpace(FilePath))
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        public void MissionStart()
+        {
+            try
+            {
+                if (!MissionCheckParam())
+                {
+                    OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "必要的参数未传或为空")
+                            ),
+                    });
+                    return;
+                }
+
+                if (!FileFormat.IsFormat<WordFormat>(FilePath))
+                {
+                    OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "文件格式错误")
+                            ),
+                    });
+                    return;
+                }
+
+                if (Misc.IsFileIsUsed(FilePath))
+                {
+                    OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", string.Format("{0}文件已打开", FilePath))
+                            ),
+                    });
+                    return;
+                }
+
+                if (!Misc.ValidFileNameLength(FilePath, 255))
+                {
+                    OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", string.Format("文件名长度超过{0}个字节", 255))
+                            ),
+                    });
+                    return;
+                }
+
+                if (!OfficeArtisan.KingsoftOfficeInstalled && !OfficeArtisan.MicrosoftOfficeInstalled)
+                {
+                    OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                    {
+                        Status = MissionStatus.Error,
+                        Data = new JObject(
+                            new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")
+                            ),
+                    });
+                    return;
+                }
+
+                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice
+                    || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.Automatic && OfficeArtisan.MicrosoftOfficeVersion < Utility.Version.Office2007))
+                {
+                    if (MessageBox.Show(ForegroundWindow.CurrentWindow, "当前选择的Office厂商或版本，不支持将Microsoft Office OMath对象转为MathML，文档中的OMath对象部分将转为图片\r\n\r\n* 在Microsoft Office 2007以上支持", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
+                    {
+                        OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                        {
+                            Status = MissionStatus.Error,
+                            Data = new JObject(
+                                new JProperty("message", "操作已取消")
+                                ),
+                        });
+                        return;
+                    }
+                }
+
+                bool flag = false;
+                string filePath = string.Empty;
+                int i = 0;
+
+                using (WordOperator wordHelper = new WordOperator(FilePath, false))
+                {
+                    filePath = wordHelper.WordToHtml(ref flag);
+                }
+
+                while (flag && i < 3)
+                {
+                    using (WordOperator wordHelper = new WordOperator(FilePath, false))
+                    {
+                        filePath = wordHelper.WordToHtml(ref flag);
+                    }
+
+                    i++;
+                }
+
+                OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                {
+                    Status = MissionStatus.Success,
+                    Data = new JObject(
+                        new JProperty("html", filePath)
+                        ),
+                });
+            }
+            catch (Exception e)
+            {
+                ExceptionLog.Log(e);
+
+                OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
+                {
+                    Status = MissionStatus.Error,
+                    Data = new JObject(
+                        new JProperty("message", "内部错误")
+                        ),
+                });
+            }
+        }
+
+        #endregion
+    }
+}
