@@ -84,8 +84,8 @@ namespace CaldeDor.Prototype.Mission
                 // 如果MimeType是Word文档格式那么视情况显示用户注意对话框
                 if (extension == ".doc" || extension == ".docx")
                 {
-                    // 选择的厂商为WPS或者选中厂商为模糊并且Microsoft Office版本低于Microsoft Office 2007
-                    if ((OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice) || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.Fuzzy && OfficeArtisan.MicrosoftOfficeVersion < OfficeVer.Word12))
+                    // 选择的厂商为WPS或者选中厂商为Microsoft Office并且Microsoft Office版本低于Microsoft Office 2007
+                    if ((OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice) || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice && OfficeArtisan.MicrosoftOfficeVersion < MicrosoftOfficeVersion.V2007))
                     {
                         if (MessageBox.Show(ForegroundWindow.CurrentWindow, "当前选择的Office厂商或版本，不支持将Microsoft Office OMath对象转为MathML，文档中的OMath对象部分将转为图片\r\n\r\n* 在Microsoft Office 2007以上支持", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
                         {

@@ -111,7 +111,7 @@ namespace CaldeDor.Prototype.Mission
                 }
 
                 if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice
-                    || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.Automatic && OfficeArtisan.MicrosoftOfficeVersion < Utility.Version.Office2007))
+                    || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice && OfficeArtisan.MicrosoftOfficeVersion < MicrosoftOfficeVersion.V2007))
                 {
                     if (MessageBox.Show(ForegroundWindow.CurrentWindow, "当前选择的Office厂商或版本，不支持将Microsoft Office OMath对象转为MathML，文档中的OMath对象部分将转为图片\r\n\r\n* 在Microsoft Office 2007以上支持", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
                     {

@@ -29,7 +29,7 @@ namespace CaldeDor.Prototype.Library.Office
             progID = OfficeArtisan.GetComponentProgID(officeComponentName);
             this.filePath = filePath;
             
-            if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOAC)
+            if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice)
             {
                 OfficeArtisan.DisableMicrosoftOfficeFileValidation(officeComponentName);
                 AlternateStreams.Delete(this.filePath);
@@ -104,7 +104,7 @@ namespace CaldeDor.Prototype.Library.Office
                     Close();
                 }
                 
-                if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOAC)
+                if(OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice)
                 {
                     AlternateStreams.UnTrust(filePath, officeComponentName);
                 }
@@ -149,7 +149,7 @@ namespace CaldeDor.Prototype.Library.Office
                 index++;
                 string str = strPath + "\\" + string.Format("page{0}.png", index);
                 s.Export(str, "png");
-                strHtml += string.Format("<img width=\"{0}\" height=\"{1}\" src=\"{2}\">", width, height, str.BitmapToBase64String());
+                strHtml += string.Format("<img width=\"{0}\" height=\"{1}\" src=\"data:image/png;base64,{2}\">", width, height, str.BitmapToBase64String());
             }
             strHtml += "</p>";
 

@@ -5,8 +5,6 @@ namespace CaldeDor.Prototype.Library.Office
 	using System.Reflection;
 	using System.Net.Mail;
 
-	using CaldeDor.Prototype.Library.DotNet;
-	using CaldeDor.Prototype.Library.Servers;
 
 	public partial class WordOperator : IDisposable
 	{

@@ -4,14 +4,10 @@ using System.Text;
 using System.Windows.Forms;
 
 using CaldeDor.Prototype.Library.MathType;
-using CaldeDor.Prototype.Utility.Aspose;
 
-using cm = CaldeDor.Prototype.Library.Common;
 using wd = Aspose.Words;
 using mt = CaldeDor.Prototype.Utility.MathML;
 using eq = CaldeDor.Prototype.Library.MathType.EquationConverter;
-using tex = CaldeDor.Prototype.Library.LaTeX;
-using Aspose.Words.Fields;
 
 namespace CaldeDor.Prototype.Library.Office
 {

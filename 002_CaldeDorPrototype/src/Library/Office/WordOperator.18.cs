@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Aspose.Words;
-using Aspose.Words.Drawing;
-using CaldeDor.Prototype.Library.Forms.Mustache;
 using CaldeDor.Prototype.Library.MathType;
 using CaldeDor.Prototype.Utility;
 using HtmlAgilityPack;

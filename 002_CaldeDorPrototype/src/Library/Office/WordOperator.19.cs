@@ -1,4 +1,3 @@
-using Aspose.Words.MathObjects;
 using CaldeDor.Prototype.Utility;
 using System;
 using System.Runtime.InteropServices;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Windows.Forms;
 using Aspose.Words;
-using Aspose.Words.Fields;
 
 namespace CaldeDor.Prototype.Library.Office
 {
@@ -26,7 +25,7 @@ namespace CaldeDor.Prototype.Library.Office
             WordFrameDelete();
             WordPinyinToMustache();
             WordFieldFormulaToMathMustache();
-            if (Utility.OfficeArtisan.SelectedOfficeArtisan == Utility.OfficeArtisan.SUPPORTED_OFFICE_ARTISAN.OFFICE2007)
+            if (Utility.OfficeArtisan.SelectedOfficeArtisan == Utility.SelectedOfficeArtisan.MicrosoftOffice && Utility.OfficeArtisan.MicrosoftOfficeVersion >= Utility.MicrosoftOfficeVersion.V2007)
             {
                 WordOMathToMathMustache();
                 WordShapeEquationToMathMustache();

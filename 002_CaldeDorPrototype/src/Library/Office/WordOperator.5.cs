@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MTSDKDN;
 using System.IO;
 using System.Threading;
 using System.Web;
@@ -9,50 +8,14 @@ using Microsoft.Win32;
 using System.Drawing.Imaging;
 using HtmlAgilityPack;
 using CaldeDor.Prototype.Library.MathType;
-using CaldeDor.Prototype.Library.Framework;
 using CaldeDor.Prototype.Utility;
-using CaldeDor.Prototype.Library.ChemDraw;
-using CaldeDor.AgilityPackage.SectionModel;
-using CaldeDor.Prototype.Library.Designer;
 namespace CaldeDor.Prototype.Library.Office
 {
-    using CaldeDor.Prototype.Library.Designer.ECCompartment;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.AgentModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.Attribute;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.BoardModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.ECConfig;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.GroupModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.MatrixModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.SlideModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.QuestionModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.TableModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.TableModel.TableCell;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.TableModel.TableUtility;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.TextModel;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.ImageLibrary;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.Interface;
-    using CaldeDor.Prototype.Library.Designer.ECCompartment.Rule;
-    using CaldeDor.Prototype.Library.Designer.Flow;
-    using CaldeDor.Prototype.Library.Designer.Flow.Rule;
-    using CaldeDor.Prototype.Library.Designer.Flow.PageMgr;
-    using CaldeDor.Prototype.Library.Designer.Flow.PageMgr.Base.Config;
-    using CaldeDor.Prototype.Library.Designer.Flow.Structure;
-    using CaldeDor.Prototype.Library.Designer.QCCard;
-    using CaldeDor.Prototype.Library.Designer.QCCard.Base;
     using System.Drawing.Imaging;
     using System.Windows.Forms;
     using System.Security.Cryptography;
-    using SpryScene;
-    using MTSDKDN;
     using Aspose.Words;
-    using Aspose.Words.Drawing;
-    using Aspose.Words.Reporting;
     using System.Data;
-    using Aspose.Words.Lists;
-    using SpryScene.Util;
-    using CommonSectionElement;
-	using CommonSectionElement.ChildPageComponents;
-    using SpryScene.TxtFrame.ParaGraphFormat;
 
     public partial class WordOperator:IDisposable
     {

@@ -1,6 +1,5 @@
 // Library\Office\WordOperator.cs
 using HtmlAgilityPack;
-using MathType;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -38,12 +37,11 @@ namespace CaldeDor.Prototype.Library.Office
         /// dispatch id 6 in both AddEvents and RemoveEvents.
         /// </summary>
         readonly Guid wordAppGuid = new Guid("000209FE-0000-0000-C000-000000000046");
-        public delegate Boolean DocumentBeforeCloseDel(Object Doc, ref Boolean Cancel);
         /// <summary>
-        /// Starts with a do-nothing handler that returns false and leaves Cancel alone, so the
+        /// Starts with a do-nothing handler that leaves Cancel alone, so the
         /// event is never null unless every handler is removed.
         /// </summary>
-        public event DocumentBeforeCloseDel DocumentBeforeClose = (Object Doc, ref Boolean Cancel) => { return false; };
+        public event DocumentBeforeCloseDel DocumentBeforeClose = (Object Doc, ref Boolean Cancel) => { };
         readonly Dictionary<string, string> EmphasisMarkDict = new Dictionary<string, string>();
         readonly Dictionary<string, string> PinyinDict = new Dictionary<string, string>();
         readonly Dictionary<string, string> MathDict = new Dictionary<string, string>();
@@ -62,7 +60,7 @@ namespace CaldeDor.Prototype.Library.Office
             // For the Peacock artisan, file validation is turned off and the file's alternate
             // streams are deleted and re-trusted before opening; Dispose calls UnTrust on the same
             // path afterwards.
-            if (OfficeArtisan.SelectedOfficeArtisan == OfficeArtisan.Artisans.Peacock)
+            if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice)
             {
                 OfficeArtisan.DisableMicrosoftOfficeFileValidation(officeComponentName);
                 AlternateStreams.Delete(this.filePath);
@@ -148,7 +146,7 @@ namespace CaldeDor.Prototype.Library.Office
                     Close();
                 }
 
-                if (OfficeArtisan.SelectedOfficeArtisan == OfficeArtisan.Artisans.Peacock)
+                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice)
                 {
                     AlternateStreams.UnTrust(filePath, officeComponentName);
                 }
