@@ -82,7 +82,7 @@ namespace CaldeDor.Prototype.Control
                         Convert.ToInt32((e.Bounds.Width - 6) * f), 
                         e.Bounds.Height - 6
                         );
-                    using (Graphics g = e.Graphics)
+                    Graphics g = e.Graphics;
                     {
                         //选中背景色
                         if (e.Item.Selected && this.Focused)

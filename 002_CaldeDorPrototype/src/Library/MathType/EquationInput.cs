@@ -79,4 +79,30 @@ namespace CaldeDor.Prototype.Library.MathType
     {
         protected EquationInputFile(string fileName, string inTranslator) : base(inTranslator) { base.FileName = fileName; Type = -3; }
     }
+    /// <summary>
+    /// 从文本文件(如MathML)获取公式文本，以文本格式交给MathType。
+    /// </summary>
+    public class EquationInputFileText : EquationInputFile
+    {
+        public EquationInputFileText(string fileName, string inTranslator) : base(fileName, inTranslator) { Format = 7; }
+        public override Boolean Get()
+        {
+            try
+            {
+                Equation = System.IO.File.ReadAllText(FileName);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+        public override Boolean GetMTEF()
+        {
+            MTEF = System.Text.Encoding.UTF8.GetBytes(Equation);
+            MTEFLength = MTEF.Length;
+            MTEFString = Equation;
+            return true;
+        }
+    }
 }
