@@ -77,15 +77,15 @@ namespace Allavan.LocalReinforce {
 			if (OfficeArtisan.MicrosoftOfficeInstalled && OfficeArtisan.KingsoftOfficeInstalled) {
 				microsoftOffice.Checked = true;
 				KingsoftOffice.Checked = false;
-				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.Microsoft;
+				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.MicrosoftOffice;
 			} else if (OfficeArtisan.MicrosoftOfficeInstalled && !OfficeArtisan.KingsoftOfficeInstalled) {
 				microsoftOffice.Checked = true;
 				KingsoftOffice.Checked = false;
-				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.Microsoft;
+				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.MicrosoftOffice;
 			} else if (!OfficeArtisan.MicrosoftOfficeInstalled && OfficeArtisan.KingsoftOfficeInstalled) {
 				microsoftOffice.Checked = false;
 				KingsoftOffice.Checked = true;
-				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.Kingsoft;
+				OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.KingsoftOffice;
 			} else {
 				microsoftOffice.Checked = false;
 				KingsoftOffice.Checked = false;
@@ -226,18 +226,18 @@ namespace Allavan.LocalReinforce {
 			notificationMenu.GetContextMenu().MenuItems.Find("MicrosoftOffice", true)[0].Checked = true;
 			notificationMenu.GetContextMenu().MenuItems.Find("KingsoftOffice", true)[0].Checked = false;
 			
-			OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.Microsoft;
+			OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.MicrosoftOffice;
 		}
 
 		private void MenuKingsoftOfficeClick(object sender, EventArgs e) {
 			notificationMenu.GetContextMenu().MenuItems.Find("KingsoftOffice", true)[0].Checked = true;
 			notificationMenu.GetContextMenu().MenuItems.Find("MicrosoftOffice", true)[0].Checked = false;
 
-			OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.Kingsoft;
+			OfficeArtisan.SelectedOfficeArtisan = SelectedOfficeArtisan.KingsoftOffice;
 		}
 		
 		private void MenuHelpClick(object sender, EventArgs e) {
-			System.Diagnostics.Process.Start(System.Windows.Forms.Application.StartupPath+"\\Help\\index.html");
+			NativeMethod.ShellExecute(IntPtr.Zero, "open", System.Windows.Forms.Application.StartupPath+"\\Help\\index.html", null, null, 1);
 		}
 		
 		private void MenuExitClick(object sender, EventArgs e) {
