@@ -5,9 +5,14 @@ cd "$(dirname "$0")"
 exe=001_AllavanLocalReinforce/bin/Debug/net48/Allavan.LocalReinforce.exe
 [ -f "$exe" ] || dotnet build Allavan.LocalReinforce.slnx -nologo -v q
 . stubs/env.sh
+# The stand-in for the platform's web server (uploads, update) on localhost:8088, stopped on exit;
+# UPDATE_VERSION is the newest version it offers.
+mkdir -p stubs/server/bin/www
+cp stubs/server/setup stubs/server/bin/www/
+python3 stubs/server/server.py --version "${UPDATE_VERSION:-1.0.1}" >stubs/server/bin/server.log 2>&1 &
+trap 'kill $(jobs -p) 2>/dev/null || true' EXIT
 if [ -z "${DISPLAY:-}" ]; then
     Xvfb :77 -screen 0 1280x800x24 >/dev/null 2>&1 &
-    trap 'kill $!' EXIT
     export DISPLAY=:77
     sleep 1
 fi

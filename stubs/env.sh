@@ -9,5 +9,9 @@ done
 export LD_LIBRARY_PATH="$stubs/winapi/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export LD_PRELOAD="$stubs/winapi/bin/libkernel32.so"
 export MONO_IOMAP=all
+# Debian's ffmpeg stands where FFmpegWrapper looks for its own: ThirdParty\ffmpeg.exe beside the
+# program (the tests' PlatformFixture does the same beside the test host).
+mkdir -p 001_AllavanLocalReinforce/bin/Debug/net48/ThirdParty
+ln -sf /usr/bin/ffmpeg 001_AllavanLocalReinforce/bin/Debug/net48/ThirdParty/ffmpeg.exe
 # Mono counts a closing connection on port 1177 as a listener there, so wait until none is left.
 while awk '$2 ~ /:0499$/ {f=1} END {exit !f}' /proc/net/tcp; do sleep 1; done

@@ -5,10 +5,12 @@
  * shell32 ShellExecute), so that the program runs under Mono on Linux. It is no part of Windows:
  * every window belongs to this process, the foreground window is a handle of ours, its process
  * is this one and its image is /proc/self/exe. ShellExecute really opens the file, its Windows
- * backslashes read as slashes: it runs it when it is executable, else hands it to xdg-open.
+ * backslashes read as slashes: it runs it when it is executable, runs it with sh when it is a
+ * script (#!; a downloaded file has no exec bit), else hands it to xdg-open.
  * Built by test.sh and start.sh as libuser32.so, libpsapi.so and libshell32.so (found on
  * LD_LIBRARY_PATH) and libkernel32.so (loaded with LD_PRELOAD, since Mono maps kernel32 to itself).
  */
+#include <fcntl.h>
 #include <stdint.h>
 #include <string.h>
 #include <unistd.h>
@@ -66,6 +68,16 @@ uint32_t GetModuleFileNameExA(void *process, void *module, char *name, int size)
     return image_name(process, name, (uint32_t)size);
 }
 
+static int is_script(const char *file)
+{
+    char head[2];
+    int fd = open(file, O_RDONLY);
+    int n = fd < 0 ? 0 : (int)read(fd, head, 2);
+    if (fd >= 0)
+        close(fd);
+    return n == 2 && head[0] == '#' && head[1] == '!';
+}
+
 void *ShellExecuteA(void *hwnd, const char *op, const char *path, const char *params, const char *dir, int show)
 {
     char file[4096];
@@ -86,6 +98,8 @@ void *ShellExecuteA(void *hwnd, const char *op, const char *path, const char *pa
             _exit(127);
         if (access(file, X_OK) == 0)
             execl("/bin/sh", "sh", "-c", "exec \"$0\" $1", file, params ? params : "", (char *)0);
+        else if (is_script(file))
+            execl("/bin/sh", "sh", "-c", "exec sh \"$0\" $1", file, params ? params : "", (char *)0);
         else
             execlp("xdg-open", "xdg-open", file, (char *)0);
         _exit(127);

@@ -102,8 +102,8 @@ namespace CaldeDor.Prototype.Library.FFmpeg
                 return;
             if (!ffmpegProcess.HasExited)
             {
-                // Sends 'q' on standard input, which ffmpeg reads as a stop request (the same key
-                // its start marker line advertises). The async reads are then cancelled so no
+                // Sends 'q' on standard input, which ffmpeg reads as a stop request (the key its
+                // "Press [q] to stop" line advertises). The async reads are then cancelled so no
                 // further events fire, and the process is killed.
                 ffmpegProcess.StandardInput.Write('q');
                 ffmpegProcess.CancelOutputRead();
@@ -299,7 +299,7 @@ namespace CaldeDor.Prototype.Library.FFmpeg
                     }
 
                     Match MatchStartFlag = RegexEngine.ConvertStartRegex[ConvertStartEnum.StartFlag].Match(e.Data);
-                    if (MatchStartFlag.Success)                                              // Press [q] to stop, [?] for hel
+                    if (MatchStartFlag.Success)                                              // size=       0kB time=00:00:00.00 ...: the first status line, after "Output #0"
                     {
                         if (OnConvertStart != null)
                         {

@@ -38,17 +38,17 @@ namespace CaldeDor.Prototype.Library.FFmpeg
             { ConvertStartEnum.OutputFlag, new Regex(@"Output\s*#[0-9]*,") },
 
             { ConvertStartEnum.Video, new Regex(@"(?<video>Stream\s*#[0-9]*:[0-9]*\(?[^\)]*?\)?: Video:.*)") },
-            { ConvertStartEnum.VideoCodec, new Regex(@"Video:\s*(?<videoCodec>\S+)\s*") },
+            { ConvertStartEnum.VideoCodec, new Regex(@"Video:\s*(?<videoCodec>[^\s,]+)\s*") },
             { ConvertStartEnum.VideoResolution, new Regex(@"(?<=,\s*)(?<videoResolution>[0-9]+x[0-9]+)") },
             { ConvertStartEnum.VideoFps, new Regex(@"(?<videoFps>[0-9\.]*)\s*fps") },
             { ConvertStartEnum.VideoBitRate, new Regex(@"(?<videoBitRate>[0-9]*)\s*kb/s") },
 
             { ConvertStartEnum.Audio, new Regex(@"(?<audio>Stream\s*#[0-9]*:[0-9]*\(?[^\)]*?\)?: Audio:.*)") },
-            { ConvertStartEnum.AudioCodec, new Regex(@"Audio:\s*(?<audioCodec>\S+)\s*") },
+            { ConvertStartEnum.AudioCodec, new Regex(@"Audio:\s*(?<audioCodec>[^\s,]+)\s*") },
             { ConvertStartEnum.AudioSampleRate, new Regex(@"(?<audioSampleRate>[0-9\.]*)\s*Hz") },
             { ConvertStartEnum.AudioBitRate, new Regex(@"(?<audioBitRate>[0-9]*)\s*kb/s") },
            
-            { ConvertStartEnum.StartFlag, new Regex(@"Press \[q\] to stop, \[\?\] for help") }
+            { ConvertStartEnum.StartFlag, new Regex(@"size=\s*[0-9]*kB time=") }
         };
         /// <summary>
         /// Status-line patterns; because they are not anchored, the Size pattern also matches
@@ -122,22 +122,21 @@ namespace CaldeDor.Prototype.Library.FFmpeg
         }
 
         /// <summary>
-        /// Treats data as a status line only when frame, fps, size, time and bitrate all match;
-        /// otherwise eventArgs stays null and false is returned. Only the time field is kept:
-        /// 'time=00:00:06.11' parses to 6.11 seconds of processed duration, and text that does not
-        /// parse leaves TimeSpan.Zero. TotalDuration is always set to zero here.
+        /// Treats data as a status line only when size, time and bitrate all match (audio-only
+        /// lines have no frame or fps); otherwise eventArgs stays null and false is returned. Only
+        /// the time field is kept: 'time=00:00:06.11' parses to 6.11 seconds of processed duration,
+        /// and text that does not parse leaves TimeSpan.Zero. TotalDuration is always set to zero
+        /// here.
         /// </summary>
         public static bool IsConvertProgressData(string data, out FFmpegConvertProgressEventArgs eventArgs)
         {
             eventArgs = null;
 
-            Match mf = ConvertProgressRegex[ConvertProgressEnum.Frame].Match(data);
-            Match mfps = ConvertProgressRegex[ConvertProgressEnum.Fps].Match(data);
             Match ms = ConvertProgressRegex[ConvertProgressEnum.Size].Match(data);
             Match mt = ConvertProgressRegex[ConvertProgressEnum.Time].Match(data);
             Match mb = ConvertProgressRegex[ConvertProgressEnum.Bitrate].Match(data);
 
-            if (mf.Success && mfps.Success && ms.Success && mt.Success && mb.Success)
+            if (ms.Success && mt.Success && mb.Success)
             {
                 TimeSpan processedDuration;
                 TimeSpan.TryParse(mt.Groups["time"].Value, out processedDuration);
