@@ -5,6 +5,10 @@ cd "$(dirname "$0")"
 exe=001_AllavanLocalReinforce/bin/Debug/net48/Allavan.LocalReinforce.exe
 [ -f "$exe" ] || dotnet build Allavan.LocalReinforce.slnx -nologo -v q
 . stubs/env.sh
+# Registers the K12ScorePaper stand-in as HKEY_CLASSES_ROOT\K12ScorePaper in Mono's registry.
+reg=${MONO_REGISTRY_PATH:-/etc/mono/registry}/ClassesRoot/k12scorepaper
+mkdir -p "$reg"
+printf '<values>\n<value name="URL Protocol"\ntype="string">%s</value>\n</values>\n' "$stubs/K12ScorePaper/K12ScorePaper" >"$reg/values.xml"
 # The stand-in for the platform's web server (uploads, update) on localhost:8088, stopped on exit;
 # UPDATE_VERSION is the newest version it offers.
 mkdir -p stubs/server/bin/www

@@ -202,7 +202,7 @@ namespace CaldeDor.Prototype.Mission
                 string K12ScorePaperPath = K12ScorePaper.GetValue("URL Protocol") as String;
                 using (Process process = new Process())
                 {
-                    process.StartInfo.FileName = "\"" + K12ScorePaperPath + "\"";
+                    process.StartInfo.FileName = K12ScorePaperPath;
 
                     process.StartInfo.Arguments = " " + QuoteArgument(ApiPath) + " " + QuoteArgument(FileUploadPath) + " " + QuoteArgument(DownloadPath) + " " + QuoteArgument(SchoolToken) + " " + QuoteArgument(SchoolCode) + " " + QuoteArgument(ActionCode) + " " + QuoteArgument(TestId) + " " + QuoteArgument(jsonFilePath) + " " + QuoteArgument(Mode);
 
