@@ -17,18 +17,26 @@ namespace Allavan.LocalReinforce.Tests
     [Collection("service")]
     public class DialogTests
     {
+        /// <summary>Answers the form that the request opens, not one that an earlier job left open.</summary>
         private static JObject PostAndAnswer(string action, string body, Action<Form> answer)
         {
+            var before = VisibleForms();
             var reply = Task.Run(() => Post(action, body));
             Form dialog = null;
             for (int i = 0; i < 400 && dialog == null; i++)
             {
                 Thread.Sleep(50);
-                try { dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible); } catch (InvalidOperationException) { }
+                dialog = VisibleForms().Except(before).FirstOrDefault();
             }
             Assert.NotNull(dialog);
             dialog.Invoke(new Action(() => answer(dialog)));
             return reply.Result;
+        }
+
+        private static Form[] VisibleForms()
+        {
+            while (true)
+                try { return Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray(); } catch (InvalidOperationException) { }
         }
 
         private static IEnumerable<Control> All(Control parent)
@@ -49,22 +57,31 @@ namespace Allavan.LocalReinforce.Tests
             };
         }
 
+        /// <summary>A defaultFileName with its folder starts the dialog there, whatever folder Mono remembers.</summary>
+        private static string Body(string options, string defaultFileName)
+        {
+            var body = JObject.Parse(options);
+            body["defaultFileName"] = defaultFileName;
+            return body.ToString();
+        }
+
         [Fact]
         public void OpenFileDialogAnswersTheChosenFiles()
         {
             var folder = TempFolder();
-            File.WriteAllText(Path.Combine(folder, "a.docx"), "abc");
+            var a = Path.Combine(folder, "a.docx");
+            File.WriteAllText(a, "abc");
             File.WriteAllText(Path.Combine(folder, "b.docx"), "b");
-            var reply = PostAndAnswer("openfiledialog", "{\"accept\":\"word\"}", form =>
+            var reply = PostAndAnswer("openfiledialog", Body("{\"accept\":\"word\"}", a), form =>
             {
                 Assert.Contains(All(form).OfType<ComboBox>(), b => b.Text == "Office Word文件");
-                Choose("Open", Path.Combine(folder, "a.docx"))(form);
+                Choose("Open", a)(form);
             });
-            Assert.Equal(Path.Combine(folder, "a.docx"), (string)reply["data"]["filePath"]);
+            Assert.Equal(a, (string)reply["data"]["filePath"]);
             Assert.Equal(3, (int)reply["data"]["fileSize"]);
 
-            reply = PostAndAnswer("openfiledialog", "{\"multiselect\":true}", Choose("Open", folder + "/", "\"a.docx\" \"b.docx\""));
-            Assert.Equal(new[] { Path.Combine(folder, "a.docx"), Path.Combine(folder, "b.docx") }, reply["data"].ToObject<string[]>());
+            reply = PostAndAnswer("openfiledialog", Body("{\"multiselect\":true}", a), Choose("Open", "\"a.docx\" \"b.docx\""));
+            Assert.Equal(new[] { a, Path.Combine(folder, "b.docx") }, reply["data"].ToObject<string[]>());
 
             Assert.Equal("未选择文件", Message(PostAndAnswer("openfiledialog", "{}", Choose("Cancel", ""))));
         }
@@ -73,7 +90,7 @@ namespace Allavan.LocalReinforce.Tests
         public void SaveFileDialogAnswersTheChosenPath()
         {
             var path = Path.Combine(TempFolder(), "a.docx");
-            var reply = PostAndAnswer("savefiledialog", "{\"defaultFileName\":\"a.docx\"}", Choose("Save", path));
+            var reply = PostAndAnswer("savefiledialog", Body("{}", path), Choose("Save", path));
             Assert.Equal(path, (string)reply["data"]["filePath"]);
         }
 

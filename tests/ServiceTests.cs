@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading;
 using Ionic.Zip;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -41,6 +42,9 @@ namespace Allavan.LocalReinforce.Tests
             Assert.Equal("运行中", Message(Post("status", "{}", version: "9.9.1")));
             Assert.Equal(before, service.VersionOldCount);
             Assert.Equal("程序正在进行必要的更新，请更新完毕后重试", Message(Post("status", "{}", version: "9.9.0")));
+            // The reply is written before OnVersionOld is raised.
+            for (int i = 0; i < 100 && service.VersionOldCount == before; i++)
+                Thread.Sleep(20);
             Assert.Equal(before + 1, service.VersionOldCount);
         }
 
