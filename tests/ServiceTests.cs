@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net;
 using System.Threading;
 using Ionic.Zip;
 using Newtonsoft.Json.Linq;
@@ -28,11 +29,24 @@ namespace Allavan.LocalReinforce.Tests
             Assert.Equal("运行中", Message(reply));
             Assert.Equal("请求无效", Message(Post(null, "{}")));
             Assert.Equal("请求无效", Message(Post("status", "{}", version: null)));
+            Assert.Equal("请求无效", Message(Post("status", "{}", version: "latest")));
+            Assert.Equal("运行中", Message(Post("status", "{}", "application/json; charset=\"utf-8\"")));
+            Assert.Equal("请求的ContentType无效", Message(Post("status", "{}", "application/json; charset=utf-9")));
             Assert.Equal("请求的ContentType无效", Message(Post("status", "{}", "text/plain")));
             reply = Post("status", "{not json", "application/json");
             Assert.Equal("error", (string)reply["status"]);
             Assert.Equal("请求的主体内容无法解析", Message(reply));
             Assert.Equal("运行中", Message(Post("status", "a=1&b=2", "application/x-www-form-urlencoded")));
+        }
+
+        [Fact]
+        public void PreflightNamesOnlyThePlatformOrigin()
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://localhost:1177/");
+            request.Method = "OPTIONS";
+            request.Headers["Origin"] = "http://localhost:8088";
+            using (var response = request.GetResponse())
+                Assert.Equal("http://localhost:8088", response.Headers["Access-Control-Allow-Origin"]);
         }
 
         [Fact]

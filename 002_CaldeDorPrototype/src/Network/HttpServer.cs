@@ -80,6 +80,9 @@ namespace CaldeDor.Prototype.Network
         private void AcceptContext(IAsyncResult ar)
         {
             var httpListener = ar.AsyncState as HttpListener;
+            //StopServer结束了等待中的请求
+            if (!httpListener.IsListening)
+                return;
             var httpListenerContext = httpListener.EndGetContext(ar);
             httpListener.BeginGetContext(new AsyncCallback(AcceptContext), httpListener);
             var handleThread = new Thread(new ParameterizedThreadStart(HandleContext)) { IsBackground = true };
@@ -100,7 +103,8 @@ namespace CaldeDor.Prototype.Network
             }
 
             //验证请求是否正确
-            if (request.Headers["Action"] == null || request.Headers["Version"] == null)
+            Version version;
+            if (request.Headers["Action"] == null || !Version.TryParse(request.Headers["Version"], out version))
             {
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
@@ -112,7 +116,6 @@ namespace CaldeDor.Prototype.Network
             }
 
             //兼容性判断
-            var version = new Version(request.Headers["Version"]);
             var versionr = new Version(ConfigurationManager.AppSettings["version"]);
             if (version.Build == 0 && versionr.CompareTo(version) < 0)
             {
@@ -130,17 +133,32 @@ namespace CaldeDor.Prototype.Network
             //获取请求
             var requestString = string.Empty;
             var requestBytes = new byte[] {};
-            var regex = new Regex(@"\s*(?<contentType>[^;]+)\s*(;\s*charset\s*=\s*(?<charset>\S+)\s*)?", RegexOptions.IgnoreCase);
+            var regex = new Regex(@"\s*(?<contentType>[^;]+)\s*(;\s*charset\s*=\s*""?(?<charset>[^\s""]+)""?\s*)?", RegexOptions.IgnoreCase);
             var match = regex.Match(request.ContentType ?? string.Empty);
             var requestContentType = match.Groups["contentType"].Value;
             var requestCharset = match.Groups["charset"].Success ? match.Groups["charset"].Value : "utf-8";
+            Encoding requestEncoding;
+            try
+            {
+                requestEncoding = Encoding.GetEncoding(requestCharset);
+            }
+            catch (ArgumentException)
+            {
+                ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
+                    new JProperty("status", "error"),
+                    new JProperty("data", new JObject(
+                        new JProperty("message", "请求的ContentType无效")
+                    ))
+                )));
+                return;
+            }
             if (requestContentType.ToLowerInvariant() == "application/x-www-form-urlencoded")
             {
-                requestString = RequestReadString(request, Encoding.GetEncoding(requestCharset));
+                requestString = RequestReadString(request, requestEncoding);
             }
             else if(requestContentType.ToLowerInvariant() == "application/json")
             {
-                requestString = RequestReadString(request, Encoding.GetEncoding(requestCharset));
+                requestString = RequestReadString(request, requestEncoding);
             }
             else if(HttpServerMime.Types.Contains(requestContentType.ToLowerInvariant()))
             {
@@ -167,8 +185,8 @@ namespace CaldeDor.Prototype.Network
                     {
                         var key = kv.Split('=');
                         requestJson.Add(new JProperty(
-                            HttpUtility.UrlDecode(key[0], Encoding.GetEncoding(requestCharset)),
-                            HttpUtility.UrlDecode(key[1], Encoding.GetEncoding(requestCharset))));
+                            HttpUtility.UrlDecode(key[0], requestEncoding),
+                            HttpUtility.UrlDecode(key[1], requestEncoding)));
                     }
                 }
 
@@ -517,7 +535,7 @@ namespace CaldeDor.Prototype.Network
             response.ContentType = "application/json; charset=utf-8";
             response.Headers["Access-Control-Allow-Headers"] = "Content-Type,Action,Version";
             response.Headers["Access-Control-Allow-Methods"] = "POST";
-            response.Headers["Access-Control-Allow-Origin"] = "*";
+            response.Headers["Access-Control-Allow-Origin"] = ConfigurationManager.AppSettings["allowOrigin"];
             using (StreamWriter sw = new StreamWriter(response.OutputStream, Encoding.UTF8))
             {
                 sw.Write(content);
