@@ -75,22 +75,32 @@ namespace Allavan.LocalReinforce
                 // An empty or whitespace result leaves the label showing its checking text.
                 if (!string.IsNullOrWhiteSpace(newestVersion))
                 {
-                    this.Invoke(new Action(() =>
+                    // The form may have been closed while the query ran; then nothing is shown.
+                    try
                     {
-                        this.labelNewestVersion.Text = string.Format("最新版本 : {0}", newestVersion);
+                        this.Invoke(new Action(() =>
+                        {
+                            this.labelNewestVersion.Text = string.Format("最新版本 : {0}", newestVersion);
 
-                        try
-                        {
-                            // For example, newest 1.2.0 against current 1.1.5 gives true and
-                            // enables the button; a null or unparsable string throws and is
-                            // swallowed.
-                            this.buttonUpdate.Enabled = (new Version(newestVersion) > new Version(currentVersion));
-                        }
-                        catch
-                        {
-                            ;
-                        }
-                    }));
+                            try
+                            {
+                                // For example, newest 1.2.0 against current 1.1.5 gives true and
+                                // enables the button; a null or unparsable string throws and is
+                                // swallowed.
+                                this.buttonUpdate.Enabled = (new Version(newestVersion) > new Version(currentVersion));
+                            }
+                            catch
+                            {
+                                ;
+                            }
+                        }));
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                 }
             });
 
