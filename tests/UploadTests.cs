@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
+using CaldeDor.Prototype.Library.FFmpeg;
 using CaldeDor.Prototype.Library.Update;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -78,6 +79,11 @@ namespace Allavan.LocalReinforce.Tests
             reply = PlatformFixture.Upload("fileupload", path, "wrong");
             Assert.Equal("error", (string)reply["status"]);
             Assert.Contains("授权令牌无效", (string)reply["data"]["data"]);
+
+            // Nothing answers on port 1: the uploader's own error, not an internal one.
+            reply = PlatformFixture.Upload("fileupload", path, uploadUrl: "http://localhost:1/upload");
+            Assert.Equal("error", (string)reply["status"]);
+            Assert.False(string.IsNullOrEmpty((string)reply["data"]["data"]));
         }
 
         [Fact]
@@ -101,6 +107,23 @@ namespace Allavan.LocalReinforce.Tests
             Assert.EndsWith("/tone.mp3", url);
             Assert.Equal((long)reply["data"]["fileSize"], new WebClient().DownloadData(url).Length);
             Assert.Equal("必要的参数未传或为空", Message(PlatformFixture.Upload("audioconvertupload", wav, uploadUrl: "")));
+        }
+
+        [Fact]
+        public void FFmpegWrapperClosesOnceAndThenIsIdle()
+        {
+            var wav = PlatformFixture.Ffmpeg("idle.wav", "-i sine=duration=1");
+            using (var wrapper = new FFmpegWrapper())
+            {
+                Assert.False(wrapper.IsWorking);
+                var stopped = new ManualResetEventSlim();
+                wrapper.OnConvertStop += delegate { stopped.Set(); };
+                wrapper.AudioConvert(new FileInfo(wav), new FileInfo(wav + ".mp3"));
+                Assert.True(stopped.Wait(30000));
+                wrapper.Close();
+                Assert.False(wrapper.IsWorking);
+                wrapper.Close();
+            }
         }
 
         [Fact]

@@ -155,6 +155,8 @@ namespace CaldeDor.Prototype.Mission
 
 		private void TimerCloseTick(Object sender, EventArgs e)
 		{
+			timerModal.Enabled = false;
+			ForegroundWindow.EnableCurrentWindow(true);
 			this.Close();
 		}
 
@@ -211,8 +213,8 @@ namespace CaldeDor.Prototype.Mission
 				this.Invoke(new Action(()=> 
 				{
 					// Example: 30,000 ms processed of 120,000 ms gives 25, so the bar shows 25 and
-					// the label shows 25.00%.
-					var progress = (((Double)e.ProcessedDuration.TotalMilliseconds) / e.TotalDuration.TotalMilliseconds) * 100d;
+					// the label shows 25.00%; at most 100, and 0 when the total is unknown.
+					var progress = e.TotalDuration.TotalMilliseconds > 0 ? Math.Min((((Double)e.ProcessedDuration.TotalMilliseconds) / e.TotalDuration.TotalMilliseconds) * 100d, 100d) : 0d;
 					progressBarConvert.Value = Convert.ToInt32(progress);
 					labelConvert.Text = String.Format("正在转码....{0}", Math.Round(progress, 2).ToString("F2") + "%");
 				}));
@@ -248,10 +250,18 @@ namespace CaldeDor.Prototype.Mission
 			};
 			chunkedUpload.OnUploadComplete += (sender, e) =>
 			{
-				JObject info = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(e.Result);
+				JObject info = null;
+				try
+				{
+					info = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(e.Result);
+				}
+				catch (Newtonsoft.Json.JsonException)
+				{
+				}
 				// The response must be JSON with a msg field. Only the exact text success counts,
-				// and then data.url and the local mp3's length in bytes are reported.
-				if (info["msg"].ToString() == "success")
+				// and then data.url and the local mp3's length in bytes are reported; any other
+				// reply is a failed upload.
+				if (info != null && info["msg"] != null && info["msg"].ToString() == "success")
 				{
 					OnMissionComplete(this, new MissionCompleteEventArgs
 					{

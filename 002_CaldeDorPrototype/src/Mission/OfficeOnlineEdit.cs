@@ -262,6 +262,8 @@ namespace CaldeDor.Prototype.Mission
         /// </summary>
         private void TimerCloseTick(object sender, EventArgs e)
         {
+            timerModal.Enabled = false;
+            ForegroundWindow.EnableCurrentWindow(true);
             Close();
         }
 
@@ -302,6 +304,7 @@ namespace CaldeDor.Prototype.Mission
 
                     if (wc != null)
                     {
+                        wc.CancelAsync();
                         wc.Dispose();
                     }
 
@@ -449,9 +452,8 @@ namespace CaldeDor.Prototype.Mission
 
         /// <summary>
         /// Called from the file-available callback, so the label update goes through Invoke. Upload
-        /// needs both a later write time and a changed length: 2048 bytes before and 2100 after a
-        /// later save uploads, while a later save that is still 2048 bytes reports the file as
-        /// unmodified.
+        /// needs a later write time or a changed length: a later save uploads even when the file is
+        /// still 2048 bytes, while a file neither saved nor resized reports as unmodified.
         /// </summary>
         private void WhetherUploadOrNot()
         {
@@ -460,7 +462,7 @@ namespace CaldeDor.Prototype.Mission
                 this.labelAfter.Text = string.Format("编辑后： {0},{1}", afterLastWriteTime, afterLength);
             }));
 
-            if (System.DateTime.Compare(afterLastWriteTime, beforeLastWriteTime) > 0 && afterLength != beforeLength)
+            if (System.DateTime.Compare(afterLastWriteTime, beforeLastWriteTime) > 0 || afterLength != beforeLength)
             {
                 //文档已被修改并保存
                 UploadFile();
@@ -504,6 +506,10 @@ namespace CaldeDor.Prototype.Mission
 
             wc.DownloadFileCompleted += (sender, e) =>
             {
+                // 退出时取消的下载，取消已经报告过
+                if (e.Cancelled)
+                    return;
+
                 if (e.Error != null)
                 {
                     this.Invoke(new Action(() =>
@@ -514,7 +520,7 @@ namespace CaldeDor.Prototype.Mission
 
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
-                        Status = MissionStatus.Success,
+                        Status = MissionStatus.Error,
                         Data = new JObject(new JProperty("message", string.Format("下载{0}文件失败", string.Empty)))
                     });
 
@@ -560,8 +566,15 @@ namespace CaldeDor.Prototype.Mission
             {
                 // The reply must be JSON with msg; on success, data.url is returned together with
                 // the current local file size, which is the edited size just uploaded.
-                var jo = JsonConvert.DeserializeObject<JObject>(e.Result);
-                if (jo["msg"].ToString() == "success")
+                JObject jo = null;
+                try
+                {
+                    jo = JsonConvert.DeserializeObject<JObject>(e.Result);
+                }
+                catch (JsonException)
+                {
+                }
+                if (jo != null && jo["msg"] != null && jo["msg"].ToString() == "success")
                 {
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {

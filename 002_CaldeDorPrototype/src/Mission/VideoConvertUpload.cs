@@ -158,6 +158,8 @@ namespace CaldeDor.Prototype.Mission
 
         void TimerCloseTick(object sender, EventArgs e)
         {
+            timerModal.Enabled = false;
+            ForegroundWindow.EnableCurrentWindow(true);
             Close();
         }
 
@@ -226,9 +228,10 @@ namespace CaldeDor.Prototype.Mission
             {
                 Invoke(new Action(() =>
                 {
-                    // Processed time over total time, times 100. For example, 30 s of a 120 s
-                    // video gives 25, shown on the bar as 25 and in the label as "25.00%".
-                    var percentage = (e.ProcessedDuration.TotalMilliseconds / e.TotalDuration.TotalMilliseconds) * 100;
+                    // Processed time over total time, times 100, at most 100 and 0 when the total is
+                    // unknown. For example, 30 s of a 120 s video gives 25, shown on the bar as 25 and
+                    // in the label as "25.00%".
+                    var percentage = e.TotalDuration.TotalMilliseconds > 0 ? Math.Min((e.ProcessedDuration.TotalMilliseconds / e.TotalDuration.TotalMilliseconds) * 100, 100) : 0;
 
                     progressBarConvert.Value = Convert.ToInt32(percentage);
                     labelConvert.Text = String.Format("正在转码....{0}", Math.Round(percentage, 2).ToString("F2") + "%");
@@ -272,10 +275,17 @@ namespace CaldeDor.Prototype.Mission
             chunkedUpload.OnUploadComplete += (sender, e) =>
             {
                 // The server reply is parsed as JSON, and the upload counts as successful only
-                // when its msg field equals "success".
-                var result = JsonConvert.DeserializeObject<JObject>(e.Result);
+                // when its msg field equals "success"; any other reply is a failed upload.
+                JObject result = null;
+                try
+                {
+                    result = JsonConvert.DeserializeObject<JObject>(e.Result);
+                }
+                catch (JsonException)
+                {
+                }
 
-                if (result["msg"].ToString() == "success")
+                if (result != null && result["msg"] != null && result["msg"].ToString() == "success")
                 {
                     // The reported URL has ".mp4" removed and "/default.m3u8" appended, so
                     // ".../abc.mp4" becomes ".../abc/default.m3u8". fileSize is the local output

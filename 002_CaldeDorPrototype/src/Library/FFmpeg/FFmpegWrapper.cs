@@ -21,7 +21,7 @@ namespace CaldeDor.Prototype.Library.FFmpeg
         #region 成员变量
 
         /// <summary>
-        /// Holds only the most recently started process; every tool call overwrites it, and Close,
+        /// Holds only the most recently started process; every tool call closes the one before, and Close,
         /// IsWorking and the event handlers act on it.
         /// </summary>
         protected Process ffmpegProcess;                     // ffmpeg进程        
@@ -42,9 +42,8 @@ namespace CaldeDor.Prototype.Library.FFmpeg
 
         public bool IsWorking
         {
-            // Reads the current process, so it only has meaning after a tool method has started
-            // one.
-            get { return !ffmpegProcess.HasExited; }
+            // Reads the current process; false before a tool method has started one or after Close.
+            get { return ffmpegProcess != null && !ffmpegProcess.HasExited; }
         }
 
         /// <summary>
@@ -113,6 +112,7 @@ namespace CaldeDor.Prototype.Library.FFmpeg
             // Runs whether or not the process had already exited, releasing its handles either
             // way.
             ffmpegProcess.Dispose();
+            ffmpegProcess = null;
         }
 
         public void EnsureFFmpegFileExists()
@@ -229,6 +229,7 @@ namespace CaldeDor.Prototype.Library.FFmpeg
                 RedirectStandardError = true
             };
 
+            Close();
             ffmpegProcess = Process.Start(StartInfo);            
 
             // These locals are captured by the handler below and keep their values across line

@@ -87,6 +87,7 @@ namespace CaldeDor.Prototype.Library.SimpleUpload {
 			return buffer.ToArray();
 		}
 		public bool Upload(out string responseText) {
+			Close();
 			webClient = new WebClient();
 			webClient.Headers.Add("Content-Type", "multipart/form-data; boundary=" + boundary);
 
@@ -108,9 +109,17 @@ namespace CaldeDor.Prototype.Library.SimpleUpload {
 
 				return true;
 			} catch (WebException e) {
-				Stream stream = e.Response.GetResponseStream();
-				buffer = new byte[e.Response.ContentLength];
-				stream.Read(buffer, 0, buffer.Length);
+				// 超时、域名无法解析或连接被拒绝时没有响应
+				if (e.Response == null) {
+					responseText = e.Message;
+					return false;
+				}
+				using (WebResponse response = e.Response)
+				using (Stream stream = response.GetResponseStream())
+				using (MemoryStream ms = new MemoryStream()) {
+					stream.CopyTo(ms);
+					buffer = ms.ToArray();
+				}
 			}
 
 			responseText = responseEncoding.GetString(buffer);

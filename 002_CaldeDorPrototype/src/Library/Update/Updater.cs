@@ -24,7 +24,7 @@ namespace CaldeDor.Prototype.Library.Update {
 
 		public bool IsWorking {
 			get {
-				return webClient.IsBusy;
+				return webClient != null && webClient.IsBusy;
 			}
 		}
 		
@@ -61,6 +61,7 @@ namespace CaldeDor.Prototype.Library.Update {
 			}
 		}
 		public void Download(string setupUrl) {
+			Close();
 			webClient = new WebClient();
 			webClient.DownloadProgressChanged += (sender, e) => {
 				OnDownloadProgress(this, new UpdateDownloadProgressEventArgs{
@@ -84,6 +85,7 @@ namespace CaldeDor.Prototype.Library.Update {
 			webClient.DownloadFileAsync(new Uri(setupUrl), UpdateDirectory + Path.GetFileName(setupUrl));
 		}
 		public bool QueryVersion(string updateUrl, out string versionString) {
+			Close();
 			webClient = new WebClient();
 			webClient.Encoding = Encoding.UTF8;
 
@@ -109,6 +111,7 @@ namespace CaldeDor.Prototype.Library.Update {
 			}
 		}
 		public bool QuerySetupUrl(string updateUrl, out string setupUrl) {
+			Close();
 			webClient = new WebClient();
 			webClient.Encoding = Encoding.UTF8;
 
