@@ -22,6 +22,7 @@ namespace Allavan.LocalReinforce.Tests
                 Sanitize("<html><body><p style=\"x\">a<span class=\"y\"><b>b</b></span><a href=\"z\">c</a></p></body></html>"));
             Assert.Equal("<p>x</p>",
                 Sanitize("<html><body><script>alert(1)</script><p>x</p><style>p{}</style></body></html>"));
+            Assert.Equal("<p>a</p><p>b</p>", Sanitize("<p class=\"x\">a</p><div><p>b</p></div>"));
         }
 
         [Fact]
@@ -42,8 +43,12 @@ namespace Allavan.LocalReinforce.Tests
             using (var sanitizer = new HtmlSanitizer())
             {
                 Assert.Contains("<p>", sanitizer.SanitizeFile(path, Encoding.UTF8));
+                File.WriteAllText(path, "<h1>t</h1>", Encoding.UTF8);
+                Assert.Equal("<p>t</p>", sanitizer.SanitizeFile(path, Encoding.UTF8));
                 Assert.Equal(string.Empty, sanitizer.SanitizeFile(path + ".missing", Encoding.UTF8));
             }
+            using (var sanitizer = new HtmlSanitizer { EncodeHtmlEntities = false, RemoveComments = false })
+                Assert.Equal("<p>a &amp; b<!-- c --></p>", sanitizer.SanitizeString("<html><body><p>a &amp; b<!-- c --></p></body></html>"));
         }
     }
 }

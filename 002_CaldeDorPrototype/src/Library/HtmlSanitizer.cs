@@ -74,6 +74,9 @@ namespace CaldeDor.Prototype.Library {
 
 			HtmlDocument doc = new HtmlDocument();
 			doc.Load(filePath, encoding);
+			if (doc.DocumentNode.Element("html") == null) {
+				doc.LoadHtml("<html>" + doc.DocumentNode.OuterHtml + "</html>");
+			}
 
 			SanitizeNode(doc.DocumentNode.Element("html"));
 
@@ -82,18 +85,25 @@ namespace CaldeDor.Prototype.Library {
 		public string SanitizeString(string htmlString) {
 			HtmlDocument doc = new HtmlDocument();
 			doc.LoadHtml(htmlString);
+			if (doc.DocumentNode.Element("html") == null) {
+				doc.LoadHtml("<html>" + htmlString + "</html>");
+			}
 
 			SanitizeNode(doc.DocumentNode.Element("html"));
 
 			return doc.DocumentNode.Element("html").WriteTo().Replace("<html>", "").Replace("</html>", "");
 		}
 		private void SanitizeNode(HtmlNode node) {
-			if (node.NodeType == HtmlNodeType.Comment && RemoveComments) {
-				node.Remove();
+			if (node.NodeType == HtmlNodeType.Comment) {
+				if (RemoveComments) {
+					node.Remove();
+				}
 				return;
-			} else if (node.NodeType == HtmlNodeType.Text && EncodeHtmlEntities) {
-				HtmlNode textNode = HtmlNode.CreateNode(Misc.HtmlEntityEncode(WebUtility.HtmlDecode(node.InnerText)));
-				node.ParentNode.ReplaceChild(textNode, node);
+			} else if (node.NodeType == HtmlNodeType.Text) {
+				if (EncodeHtmlEntities) {
+					HtmlNode textNode = HtmlNode.CreateNode(Misc.HtmlEntityEncode(WebUtility.HtmlDecode(node.InnerText)));
+					node.ParentNode.ReplaceChild(textNode, node);
+				}
 				return;
 			}
 
