@@ -130,6 +130,18 @@ namespace CaldeDor.Prototype.Mission
                         retryCount++;
                     }
 
+                    // 重试后仍未转换成功
+                    if (retry)
+                    {
+                        this.OnMissionComplete(this, new MissionCompleteEventArgs()
+                        {
+                            Status = MissionStatus.Error,
+                            Data = new JObject(new JProperty("message", "内部错误")),
+                        });
+
+                        return;
+                    }
+
                     // 转换完成
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {

@@ -41,7 +41,15 @@ namespace CaldeDor.Prototype.Library.Office
             excelApp.DisplayAlerts = false;
             excelApp.Visible = visible;
             // 仅编辑时可写
-            excelWbk = excelApp.Workbooks.Open(this.filePath, 0, !visible);
+            try
+            {
+                excelWbk = excelApp.Workbooks.Open(this.filePath, 0, !visible);
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
         }
 
         readonly Guid excelAppGuid = new Guid("00024413-0000-0000-C000-000000000046");

@@ -45,20 +45,28 @@ namespace CaldeDor.Prototype.Library.Office
             {
             }
 
-            if (visible)
+            try
             {
-                powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
-                0, -1);
+                if (visible)
+                {
+                    powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
+                    0, -1);
 
-                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
-                    powerPointApp.Visible = true;
+                    if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
+                        powerPointApp.Visible = true;
+                }
+                else
+                {
+                    powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
+                    0, 0);
+                    if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
+                        powerPointApp.Visible = false;
+                }
             }
-            else
+            catch
             {
-                powerPointPre = powerPointApp.Presentations.Open(this.filePath, 0,
-                0, 0);
-                if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice)
-                    powerPointApp.Visible = false;
+                Close();
+                throw;
             }
         }
 
@@ -139,8 +147,8 @@ namespace CaldeDor.Prototype.Library.Office
                 Directory.CreateDirectory(strPath);
             }
 
-            int width = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideWidth) * 72 / 96);
-            int height = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideHeight) * 72 / 96);
+            int width = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideWidth) * 96 / 72);
+            int height = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideHeight) * 96 / 72);
             int index = 0;
 
             string strHtml = "<p>";

@@ -11,9 +11,9 @@ namespace CaldeDor.Prototype.Library.Office
         {
             foreach (var shapeObject in wordDoc.Shapes)
             {
-                if (shapeObject.OLEFormat != null)
+                // 7 = embedded OLE object, 10 = linked OLE object; other shapes have no OLEFormat to read
+                if ((shapeObject.Type == 7 || shapeObject.Type == 10) && shapeObject.OLEFormat != null)
                 {
-                    // 7 = embedded OLE object, 10 = linked OLE object
                     if ((shapeObject.Type == 7 || shapeObject.Type == 10) && shapeObject.OLEFormat.ClassType.Contains("Equation"))
                     {
                         var success = false;

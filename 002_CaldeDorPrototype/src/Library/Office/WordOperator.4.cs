@@ -22,7 +22,7 @@ namespace CaldeDor.Prototype.Library.Office
         private string HtmlPreReplace(string html)
         {
             string reStr = "<math.*?</math>";
-            var matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase)
+            var matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase | RegexOptions.Singleline)
                            select new { t.Value, t.Index }).ToList();
             StringBuilder sb = new StringBuilder();
             int lastIndex = 0;
@@ -40,7 +40,7 @@ namespace CaldeDor.Prototype.Library.Office
 
             html = sb.ToString();
             reStr = "<emphasismark.*?</emphasismark>";
-            matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase)
+            matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase | RegexOptions.Singleline)
                        select new { t.Value, t.Index }).ToList();
             sb = new StringBuilder();
             lastIndex = 0;
@@ -58,7 +58,7 @@ namespace CaldeDor.Prototype.Library.Office
 
             html = sb.ToString();
             reStr = "<pinyin.*?</pinyin>";
-            matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase)
+            matches = (from Match t in Regex.Matches(html, reStr, RegexOptions.IgnoreCase | RegexOptions.Singleline)
                        select new { t.Value, t.Index }).ToList();
             sb = new StringBuilder();
             lastIndex = 0;

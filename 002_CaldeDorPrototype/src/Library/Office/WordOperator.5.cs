@@ -26,7 +26,7 @@ namespace CaldeDor.Prototype.Library.Office
             {
                 string s = MathML.AddEqFormater(kv.Value);
                 string filePath = cache + kv.Key + ".txt";
-                using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
                 {
                     byte[] data = System.Text.Encoding.UTF8.GetBytes(s);
                     fs.Write(data, 0, data.Length);
@@ -51,6 +51,11 @@ namespace CaldeDor.Prototype.Library.Office
                                         wordApp.Selection.Delete();
                                         wordApp.Selection.Paste();
                                         equation.CloseMathtype();
+                                    }
+                                    else
+                                    {
+                                        // 占位符未被替换，继续查找只会再次找到它
+                                        break;
                                     }
                                 }
                             }

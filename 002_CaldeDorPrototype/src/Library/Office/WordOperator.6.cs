@@ -26,14 +26,21 @@ namespace CaldeDor.Prototype.Library.Office
                         Type.Missing, 0);
                     if (wordApp.Selection.Find.Found) {
                         bool ret = false;
+                        bool deleted = false;
                         for (int i = 0; !ret && i <= 5; i++) {
                             try {
                                 System.Windows.Forms.Clipboard.Clear();
                                 System.Windows.Forms.Clipboard.SetText(omath);
-                                wordApp.Selection.Delete();
+                                if (!deleted) {
+                                    wordApp.Selection.Delete();
+                                    deleted = true;
+                                }
                                 wordApp.Selection.Paste();
                                 ret = true;
                             } catch (Exception) { }
+                        }
+                        if (!deleted) {
+                            break;
                         }
                     }
                 } while (wordApp.Selection.Find.Found);

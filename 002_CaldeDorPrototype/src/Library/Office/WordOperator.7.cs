@@ -20,12 +20,12 @@ namespace CaldeDor.Prototype.Library.Office
             {
                 Regex InsideHtmlregex;
                 Match InsideHtmlmatch;
-                InsideHtmlregex = new Regex("<emphasismark>(?<mark>.*?)</emphasismark>", RegexOptions.IgnoreCase);
+                InsideHtmlregex = new Regex("<emphasismark>(?<mark>.*?)</emphasismark>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
                 foreach (KeyValuePair<string, string> mark in EmphasisMarkDict)
                 {
                     // 検索する前にクリア
-                    wordApp.Selection.ClearFormatting();
+                    wordApp.Selection.Find.ClearFormatting();
                     wordApp.Selection.Find.Text = mark.Key;
 
                     do

@@ -10,7 +10,7 @@ namespace CaldeDor.Prototype.Library.Office
     {
         private void HtmlReplaceWithPinyinMark()
         {
-            var regex2 = new Regex(@"<pinyin pinyin=""(?<pinyin>.*?)"">(?<text>.*?)</pinyin>", RegexOptions.IgnoreCase);
+            var regex2 = new Regex(@"<pinyin pinyin=""(?<pinyin>.*?)"">(?<text>.*?)</pinyin>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (var kv in PinyinDict)
             {
                 wordApp.Selection.Find.ClearFormatting();

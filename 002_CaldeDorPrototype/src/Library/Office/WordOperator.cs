@@ -72,8 +72,16 @@ namespace CaldeDor.Prototype.Library.Office
             // the word application is set and it could be useful for debugging)
             wordApp.DisplayAlerts = 0;
             wordApp.Visible = visible;
-            // Open the document.
-            wordDoc = wordApp.Documents.Open(this.filePath, Type.Missing, false);
+            // Open the document; Word is quit again when it cannot.
+            try
+            {
+                wordDoc = wordApp.Documents.Open(this.filePath, Type.Missing, false);
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
             // Activate the document
             wordDoc.Activate();
         }
