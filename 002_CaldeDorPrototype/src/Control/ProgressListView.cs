@@ -71,7 +71,7 @@ namespace CaldeDor.Prototype.Control
                 {
                     // Example: text '0.25' in a cell 106 pixels wide gives a bar inset 3 pixels
                     // from each edge and (106 - 6) * 0.25 = 25 pixels long.
-                    float f = float.Parse(e.Item.SubItems[e.ColumnIndex].Text);
+                    float f = float.Parse(e.Item.SubItems[e.ColumnIndex].Text, System.Globalization.CultureInfo.InvariantCulture);
                     //进度条开始位置（项X坐标+ 3）.Y = (项Y坐标+ 3） 
                     //进度条的长度Converter.ToInt32((e.Bounds.Width - 6) * f)
                     //进度条的高度（e.Bounds.Height - 6)
@@ -101,8 +101,8 @@ namespace CaldeDor.Prototype.Control
                         }
                         //绘制进度显示文字
                         using (SolidBrush b = new SolidBrush(this.ProgressColumnTextColor))
+                        using (StringFormat sf = new StringFormat())
                         {
-                            StringFormat sf = new StringFormat();
                             sf.Alignment = StringAlignment.Center;
                             sf.LineAlignment = StringAlignment.Center;
                             sf.Trimming = StringTrimming.EllipsisCharacter;

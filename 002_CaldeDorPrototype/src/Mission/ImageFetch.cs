@@ -105,6 +105,13 @@ namespace CaldeDor.Prototype.Mission
 
                     return;
                 }
+
+                // 其他Scheme的地址无法获取
+                this.OnMissionComplete(this, new MissionCompleteEventArgs()
+                {
+                    Status = MissionStatus.Error,
+                    Data = new JObject(new JProperty("message", string.Format("下载{0}文件失败", Url))),
+                });
             }
             catch (Exception e)
             {

@@ -189,17 +189,20 @@ namespace CaldeDor.Prototype.Mission
                         File.WriteAllText(xmlFilePath, Xml, Encoding.UTF8);
                     }
                 }
-                RegistryKey K12ScorePaper = Registry.ClassesRoot.OpenSubKey("K12ScorePaper", true);
-                if (K12ScorePaper == null || K12ScorePaper.GetValue("URL Protocol") == null)
+                string K12ScorePaperPath;
+                using (RegistryKey K12ScorePaper = Registry.ClassesRoot.OpenSubKey("K12ScorePaper"))
                 {
-                    OnMissionComplete(this, new MissionCompleteEventArgs()
+                    if (K12ScorePaper == null || K12ScorePaper.GetValue("URL Protocol") == null)
                     {
-                        Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"{"K12ScorePaper"}应用程序未安装"))
-                    });
-                    return;
+                        OnMissionComplete(this, new MissionCompleteEventArgs()
+                        {
+                            Status = MissionStatus.Error,
+                            Data = new JObject(new JProperty("message", $"{"K12ScorePaper"}应用程序未安装"))
+                        });
+                        return;
+                    }
+                    K12ScorePaperPath = K12ScorePaper.GetValue("URL Protocol") as String;
                 }
-                string K12ScorePaperPath = K12ScorePaper.GetValue("URL Protocol") as String;
                 using (Process process = new Process())
                 {
                     process.StartInfo.FileName = K12ScorePaperPath;
@@ -218,6 +221,9 @@ namespace CaldeDor.Prototype.Mission
                     process.StartInfo.CreateNoWindow = true;
 
                     process.Start();
+                    // 读走输出，免得管道写满后程序阻塞
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();
                 }
 

@@ -66,9 +66,10 @@ namespace CaldeDor.Prototype.Utility
                     int pId = 0;
                     IntPtr pHandle = IntPtr.Zero;
 
-                    pHandle = NativeMethod.GetForegroundWindow();
+                    pHandle = CurrentWindow.Handle;
                     NativeMethod.GetWindowThreadProcessId(pHandle, ref pId);
-                    pHandle = NativeMethod.OpenProcess(2035711, false, pId);
+                    // 只申请读取映像路径所需的权限：XP及以前为查询信息和读内存，之后为有限查询，提升权限的进程也允许
+                    pHandle = NativeMethod.OpenProcess(EnvironmentFeature.GetWindowsVersion() < EnvironmentFeature.WindowsVersion.WindowsVista ? 0x0410 : 0x1000, false, pId);
 
                     string pPath = GetProcessFilePath(pHandle);
                     NativeMethod.CloseHandle(pHandle);

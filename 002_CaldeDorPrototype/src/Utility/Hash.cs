@@ -62,7 +62,7 @@ namespace CaldeDor.Prototype.Utility
                 byte[] headBuf = new byte[1024];
                 byte[] tailBuf = new byte[1024];
                 file.Read(headBuf, 0, 1024);
-                file.Position = file.Length - 1 - 1024;
+                file.Position = file.Length - 1024;
                 file.Read(tailBuf, 0, 1024);
                 MemoryStream ms = new MemoryStream();
                 ms.Write(headBuf, 0, 1024);

@@ -88,7 +88,7 @@ namespace CaldeDor.Prototype.Utility
         public static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
 
         [DllImport(User32, CharSet = CharSet.Auto, SetLastError = false)]
-        public static extern int SendMessage(IntPtr hwnd, int wMsg, int wParam, int lParam);
+        public static extern int SendMessage(IntPtr hwnd, int wMsg, int wParam, IntPtr lParam);
         #endregion
 
         #region Kernel32方法
@@ -115,7 +115,7 @@ namespace CaldeDor.Prototype.Utility
         [DllImport(Gdi32, CharSet = CharSet.Auto, SetLastError = false)]
         public static extern IntPtr CopyEnhMetaFile(IntPtr hemfSrc, IntPtr hNULL);
 
-        [DllImport(Gdi32, CharSet = CharSet.Auto, SetLastError = false)]
+        [DllImport(Gdi32, CharSet = CharSet.Ansi, SetLastError = false)]
         public static extern IntPtr CopyEnhMetaFileA(IntPtr hemfSrc, string fileName);
 
         [DllImport(Gdi32, CharSet = CharSet.Auto, SetLastError = false)]

@@ -95,7 +95,14 @@ namespace CaldeDor.Prototype.Utility
             }
             if ((isKingsoftOfficePersonalOldInstalled && !isKingsoftOfficeProfessionalOldInstalled) || (isKingsoftOfficePersonalNewInstalled && !isKingsoftOfficeProfessionalNewInstalled))
             {
-                KingsoftOfficePersonalToProfessional();
+                try
+                {
+                    KingsoftOfficePersonalToProfessional();
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // 普通用户无权写入HKEY_LOCAL_MACHINE，个人版的注册保持原样
+                }
             }
             if (MicrosoftOfficeInstalled)
             {
@@ -295,8 +302,8 @@ namespace CaldeDor.Prototype.Utility
             {
                 if (writableKey != null)
                 {
-                    writableKey.CreateSubKey("FileValidation", RegistryKeyPermissionCheck.ReadWriteSubTree)
-                               .SetValue("EnableOnLoad", 0, RegistryValueKind.DWord);
+                    using (RegistryKey fileValidation = writableKey.CreateSubKey("FileValidation", RegistryKeyPermissionCheck.ReadWriteSubTree))
+                        fileValidation.SetValue("EnableOnLoad", 0, RegistryValueKind.DWord);
                 }
             }
         }
@@ -308,8 +315,8 @@ namespace CaldeDor.Prototype.Utility
             {
                 if (writableKey != null)
                 {
-                    writableKey.CreateSubKey("FileValidation")
-                               .SetValue("EnableOnLoad", 1, RegistryValueKind.DWord);
+                    using (RegistryKey fileValidation = writableKey.CreateSubKey("FileValidation"))
+                        fileValidation.SetValue("EnableOnLoad", 1, RegistryValueKind.DWord);
                 }
             }
         }
