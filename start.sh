@@ -2,7 +2,7 @@
 # Builds if needed and starts the tray program under Mono, on a virtual display when DISPLAY is unset.
 set -euo pipefail
 cd "$(dirname "$0")"
-exe=001_AllavanLocalReinforce/bin/Debug/net48/Allavan.LocalReinforce.exe
+exe=Allavan.LocalReinforce/bin/Debug/net48/Allavan.LocalReinforce.exe
 [ -f "$exe" ] || dotnet build Allavan.LocalReinforce.slnx -nologo -v q
 . stubs/env.sh
 # Registers the K12ScorePaper stand-in as HKEY_CLASSES_ROOT\K12ScorePaper in Mono's registry.

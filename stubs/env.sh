@@ -11,8 +11,8 @@ export LD_PRELOAD="$stubs/winapi/bin/libkernel32.so"
 export MONO_IOMAP=all
 # Debian's ffmpeg stands where FFmpegWrapper looks for its own: ThirdParty\ffmpeg.exe beside the
 # program (the tests' PlatformFixture does the same beside the test host).
-mkdir -p 001_AllavanLocalReinforce/bin/Debug/net48/ThirdParty
-ln -sf /usr/bin/ffmpeg 001_AllavanLocalReinforce/bin/Debug/net48/ThirdParty/ffmpeg.exe
+mkdir -p Allavan.LocalReinforce/bin/Debug/net48/ThirdParty
+ln -sf /usr/bin/ffmpeg Allavan.LocalReinforce/bin/Debug/net48/ThirdParty/ffmpeg.exe
 # Mono counts a closing connection on port 1177 as a listener there, so wait until none is left
 # (states FIN_WAIT1 to CLOSING; a running program's listener and connections are not waited for).
 while awk '$2 ~ /:0499$/ && $4 ~ /^0[4-9B]$/ {f=1} END {exit !f}' /proc/net/tcp; do sleep 1; done
