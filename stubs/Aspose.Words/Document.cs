@@ -1,5 +1,5 @@
 /*
- * Stand-in for the paid Aspose.Words library, written from its callers (WordOperator.2.cs): only the
+ * Stand-in for the paid Aspose.Words library, written from its callers (WordOperator.WordToHtmlWorker.cs): only the
  * members they use. Save writes a minimal .docx whose document.xml holds an altChunk per InsertHtml
  * call, each pointing at an HTML part (word/afchunk.htm) that Word imports when it opens the file.
  */
