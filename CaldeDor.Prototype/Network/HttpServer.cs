@@ -25,9 +25,9 @@ namespace CaldeDor.Prototype.Network
         public HttpServer(int port)
         {
             if (!HttpListener.IsSupported)
-                throw new ApplicationException("操作系统版本太低,无法初始化Kai12.LocalReinforce HttpServer");
+                throw new ApplicationException(HttpServerMessage.ExceptionNotSupported);
             if (!IsPortAvailable(port))
-                throw new ArgumentException(string.Format("{0}端口被占用,无法初始化Kai12.LocalReinforce HttpServer", port));
+                throw new ArgumentException(string.Format(HttpServerMessage.ExceptionPortNotAvailable, port));
 
             serverPort = port;
         }
@@ -37,11 +37,11 @@ namespace CaldeDor.Prototype.Network
             //用户操作冲突全局锁
             bool isPortAvailable = true;
 
-            using (Mutex isPortAvailabledMutex = new Mutex(false, "CaldeDor.Prototype.Network.HttpServer"))
+            using (Mutex portCheckMutex = new Mutex(false, "CaldeDor.Prototype.Network.HttpServer"))
             {
                 try
                 {
-                    isPortAvailabledMutex.WaitOne();
+                    portCheckMutex.WaitOne();
 
                     //检查该端口
                     IPEndPoint[] tcpListeners = IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners();
@@ -56,7 +56,7 @@ namespace CaldeDor.Prototype.Network
                 }
                 finally
                 {
-                    isPortAvailabledMutex.ReleaseMutex();
+                    portCheckMutex.ReleaseMutex();
                 }
             }
 
@@ -109,20 +109,20 @@ namespace CaldeDor.Prototype.Network
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
                     new JProperty("data", new JObject(
-                        new JProperty("message", "请求无效")
+                        new JProperty("message", HttpServerMessage.BadRequest)
                     ))
                 )));
                 return;
             }
 
             //兼容性判断
-            var versionr = new Version(ConfigurationManager.AppSettings["version"]);
-            if (version.Build == 0 && versionr.CompareTo(version) < 0)
+            var currentVersion = new Version(ConfigurationManager.AppSettings["version"]);
+            if (version.Build == 0 && currentVersion.CompareTo(version) < 0)
             {
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
                     new JProperty("data", new JObject(
-                        new JProperty("message", "程序正在进行必要的更新，请更新完毕后重试")
+                        new JProperty("message", HttpServerMessage.NeedUpdate)
                     ))
                 )));
                 if (OnVersionOld != null)
@@ -147,7 +147,7 @@ namespace CaldeDor.Prototype.Network
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
                     new JProperty("data", new JObject(
-                        new JProperty("message", "请求的ContentType无效")
+                        new JProperty("message", HttpServerMessage.ContentTypeNotAllowed)
                     ))
                 )));
                 return;
@@ -169,7 +169,7 @@ namespace CaldeDor.Prototype.Network
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
                     new JProperty("data", new JObject(
-                        new JProperty("message", "请求的ContentType无效")
+                        new JProperty("message", HttpServerMessage.ContentTypeNotAllowed)
                     ))
                 )));
                 return;
@@ -183,10 +183,10 @@ namespace CaldeDor.Prototype.Network
                 {
                     foreach (var kv in requestString.Split('&'))
                     {
-                        var key = kv.Split('=');
+                        var pair = kv.Split('=');
                         requestJson.Add(new JProperty(
-                            HttpUtility.UrlDecode(key[0], requestEncoding),
-                            HttpUtility.UrlDecode(key[1], requestEncoding)));
+                            HttpUtility.UrlDecode(pair[0], requestEncoding),
+                            HttpUtility.UrlDecode(pair[1], requestEncoding)));
                     }
                 }
 
@@ -200,7 +200,7 @@ namespace CaldeDor.Prototype.Network
                 ResponseWrite(response, JsonConvert.SerializeObject(new JObject(
                     new JProperty("status", "error"),
                     new JProperty("data", new JObject(
-                        new JProperty("message", "请求的主体内容无法解析")
+                        new JProperty("message", HttpServerMessage.BodyParseError)
                     ))
                 )));
                 return;
