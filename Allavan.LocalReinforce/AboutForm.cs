@@ -148,7 +148,7 @@ namespace Allavan.LocalReinforce
             // 
             this.pictureBoxAbout.Dock = DockStyle.Top;
             this.pictureBoxAbout.ErrorImage = null;
-            this.pictureBoxAbout.Image = (Image)Allavan.LocalReinforce.Properties.Resource.AboutBanner;
+            this.pictureBoxAbout.Image = Allavan.LocalReinforce.Properties.Resource.AboutBanner;
             this.pictureBoxAbout.InitialImage = null;
             this.pictureBoxAbout.Location = new System.Drawing.Point(0, 0);
             this.pictureBoxAbout.Name = "pictureBoxAbout";
@@ -216,7 +216,7 @@ namespace Allavan.LocalReinforce
             // pictureBoxLogo
             // 
             this.pictureBoxLogo.ErrorImage = null;
-            this.pictureBoxLogo.Image = (Image)Allavan.LocalReinforce.Properties.Resource.Logo;
+            this.pictureBoxLogo.Image = Allavan.LocalReinforce.Properties.Resource.Logo;
             this.pictureBoxLogo.InitialImage = null;
             this.pictureBoxLogo.Location = new System.Drawing.Point(10, 20);
             this.pictureBoxLogo.Name = "pictureBoxLogo";

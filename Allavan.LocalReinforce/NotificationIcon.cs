@@ -139,7 +139,7 @@ namespace Allavan.LocalReinforce {
 					#region 异常事件(UI线程)
 					Application.ThreadException += new ThreadExceptionEventHandler(delegate(object sender, ThreadExceptionEventArgs e) {
 						ExceptionLog.Log(e.Exception);
-						MessageBox.Show((IWin32Window)ForegroundWindow.CurrentWindow, "不可恢复的异常(UI线程)，详细信息请查看日志文件。",
+						MessageBox.Show(ForegroundWindow.CurrentWindow, "不可恢复的异常(UI线程)，详细信息请查看日志文件。",
 						                "开十二本地功能增强程序(Allavan.LocalReinforce)程序异常", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 						MathTypeInstance.StopMathType();
@@ -148,7 +148,7 @@ namespace Allavan.LocalReinforce {
 					#region 异常事件(非UI线程)
 					AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(delegate(object sender, UnhandledExceptionEventArgs e) {
 						ExceptionLog.Log(e.ExceptionObject as Exception);
-						MessageBox.Show((IWin32Window)ForegroundWindow.CurrentWindow, "不可恢复的异常(非UI线程)，详细信息请查看日志文件。",
+						MessageBox.Show(ForegroundWindow.CurrentWindow, "不可恢复的异常(非UI线程)，详细信息请查看日志文件。",
 						                "开十二本地功能增强程序(Allavan.LocalReinforce)程序异常", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 						MathTypeInstance.StopMathType();
