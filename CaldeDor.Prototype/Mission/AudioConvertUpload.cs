@@ -99,7 +99,7 @@ namespace CaldeDor.Prototype.Mission
 					OnMissionComplete(this, new MissionCompleteEventArgs
 					{
 						Status = MissionStatus.Error,
-						Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+						Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
 					});
 					return;
 				}
@@ -108,7 +108,7 @@ namespace CaldeDor.Prototype.Mission
 					OnMissionComplete(this, new MissionCompleteEventArgs
 					{
 						Status = MissionStatus.Error,
-						Data = new JObject(new JProperty("message", "文件格式错误"))
+						Data = new JObject(new JProperty("message", MissionMessage.FileFormatError))
 					});
 					return;
 				}
@@ -117,7 +117,7 @@ namespace CaldeDor.Prototype.Mission
 					OnMissionComplete(this, new MissionCompleteEventArgs
 					{
 						Status = MissionStatus.Error,
-						Data = new JObject(new JProperty("message", String.Format("{0}文件已打开", FilePath)))
+						Data = new JObject(new JProperty("message", String.Format(MissionMessage.FileOpened, FilePath)))
 					});
 					return;
 				}
@@ -139,7 +139,7 @@ namespace CaldeDor.Prototype.Mission
 				OnMissionComplete(this, new MissionCompleteEventArgs
 				{
 					Status = MissionStatus.Error,
-					Data = new JObject(new JProperty("message", "内部错误"))
+					Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
 				});
 			}
 		}
@@ -173,7 +173,7 @@ namespace CaldeDor.Prototype.Mission
 			// and reports a cancellation error.
 			if ((ffmpegWrapper != null && ffmpegWrapper.IsWorking) || (chunkedUpload != null && chunkedUpload.IsWorking))
 			{
-				if (MessageBox.Show("正在转码/上传，退出将丢失所有进度", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Cancel)
+				if (MessageBox.Show(MissionNotification.MissionConvertUpload, "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Cancel)
 				{
 					e.Cancel = true;
 					return;
@@ -192,7 +192,7 @@ namespace CaldeDor.Prototype.Mission
 				OnMissionComplete(this, new MissionCompleteEventArgs
 				{
 					Status = MissionStatus.Error,
-					Data = new JObject(new JProperty("message", "操作已取消"))
+					Data = new JObject(new JProperty("message", MissionMessage.OperationCanceled))
 				});
 			}
 		}
@@ -277,7 +277,7 @@ namespace CaldeDor.Prototype.Mission
 					OnMissionComplete(this, new MissionCompleteEventArgs
 					{
 						Status = MissionStatus.Error,
-						Data = new JObject(new JProperty("message", String.Format("上传{0}文件失败", String.Empty)))
+						Data = new JObject(new JProperty("message", String.Format(MissionMessage.FileUploadFail, String.Empty)))
 					});
 				}
 				// OnMissionComplete above is raised outside Invoke. This UI update then enables

@@ -32,7 +32,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"Microsoft Office与Kingsoft Office均未安装"))
+                        Data = new JObject(new JProperty("message", MissionMessage.OfficeNotInstalled))
                     });
                     return;
                 }
@@ -76,7 +76,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

@@ -89,7 +89,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "内部错误")
+                        new JProperty("message", MissionMessage.ExceptionError)
                         ),
                 });
             }
@@ -178,7 +178,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "未选择文件")
+                        new JProperty("message", MissionMessage.HasNotSelectFile)
                         ),
                 });
             }
@@ -240,7 +240,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "未选择文件")
+                        new JProperty("message", MissionMessage.HasNotSelectFile)
                         ),
                 });
             }
@@ -277,7 +277,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "未选择文件夹")
+                        new JProperty("message", MissionMessage.HasNotSelectFolder)
                         ),
                 });
             }

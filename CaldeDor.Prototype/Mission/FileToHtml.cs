@@ -62,7 +62,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空")),
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)),
                     });
                     return;
                 }
@@ -74,7 +74,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")),
+                        Data = new JObject(new JProperty("message", MissionMessage.OfficeNotInstalled)),
                     });
                     return;
                 }
@@ -87,13 +87,13 @@ namespace CaldeDor.Prototype.Mission
                     // 选择的厂商为WPS或者选中厂商为Microsoft Office并且Microsoft Office版本低于Microsoft Office 2007
                     if ((OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice) || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice && OfficeArtisan.MicrosoftOfficeVersion < MicrosoftOfficeVersion.V2007))
                     {
-                        if (MessageBox.Show(ForegroundWindow.CurrentWindow, "当前选择的Office厂商或版本，不支持将Microsoft Office OMath对象转为MathML，文档中的OMath对象部分将转为图片\r\n\r\n* 在Microsoft Office 2007以上支持", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
+                        if (MessageBox.Show(ForegroundWindow.CurrentWindow, MissionNotification.MissionWordToHtml, "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
                         {
                             // 操作已取消
                             this.OnMissionComplete(this, new MissionCompleteEventArgs()
                             {
                                 Status = MissionStatus.Error,
-                                Data = new JObject(new JProperty("message", "操作已取消")),
+                                Data = new JObject(new JProperty("message", MissionMessage.OperationCanceled)),
                             });
                             return;
                         }
@@ -136,7 +136,7 @@ namespace CaldeDor.Prototype.Mission
                         this.OnMissionComplete(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
-                            Data = new JObject(new JProperty("message", "内部错误")),
+                            Data = new JObject(new JProperty("message", MissionMessage.ExceptionError)),
                         });
 
                         return;
@@ -192,7 +192,7 @@ namespace CaldeDor.Prototype.Mission
                 this.OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", "内部错误")),
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError)),
                 });
             }
         }

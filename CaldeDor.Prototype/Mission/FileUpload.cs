@@ -72,7 +72,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -106,7 +106,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

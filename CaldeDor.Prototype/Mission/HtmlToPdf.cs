@@ -46,7 +46,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "必要的参数未传或为空")
+                            new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)
                         ),
                     });
 
@@ -64,7 +64,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "文件格式错误")
+                            new JProperty("message", MissionMessage.FileFormatError)
                         ),
                     });
 
@@ -77,7 +77,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", $"文件名长度超过{255}个字节")
+                            new JProperty("message", string.Format(MissionMessage.FileNameLengthExceed, 255))
                         ),
                     });
 
@@ -90,7 +90,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")
+                            new JProperty("message", MissionMessage.OfficeNotInstalled)
                         ),
                     });
 
@@ -104,7 +104,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Success,
                         Data = new JObject(
-                            new JProperty("message", $"文件已保存到{FilePath}")
+                            new JProperty("message", string.Format(MissionMessage.FileExportTo, FilePath))
                         ),
                     });
                 }
@@ -117,7 +117,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                            new JProperty("message", "内部错误")
+                            new JProperty("message", MissionMessage.ExceptionError)
                         ),
                 });
             }

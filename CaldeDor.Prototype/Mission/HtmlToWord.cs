@@ -56,7 +56,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空")),
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)),
                     });
                     return;
                 }
@@ -71,7 +71,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "文件格式错误")),
+                        Data = new JObject(new JProperty("message", MissionMessage.FileFormatError)),
                     });
                     return;
                 }
@@ -83,7 +83,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", string.Format("文件名长度超过{0}个字节", 255))),
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileNameLengthExceed, 255))),
                     });
                     return;
                 }
@@ -95,7 +95,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")),
+                        Data = new JObject(new JProperty("message", MissionMessage.OfficeNotInstalled)),
                     });
                     return;
                 }
@@ -107,7 +107,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Success,
-                        Data = new JObject(new JProperty("message", string.Format("文件已保存到{0}", FilePath))),
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileExportTo, FilePath))),
                     });
                 }
             }
@@ -119,7 +119,7 @@ namespace CaldeDor.Prototype.Mission
                 this.OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", "内部错误")),
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError)),
                 });
             }
         }

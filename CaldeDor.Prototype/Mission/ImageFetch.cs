@@ -46,7 +46,7 @@ namespace CaldeDor.Prototype.Mission
                     this.OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空")),
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)),
                     });
                     return;
                 }
@@ -98,7 +98,7 @@ namespace CaldeDor.Prototype.Mission
                             this.OnMissionComplete(this, new MissionCompleteEventArgs()
                             {
                                 Status = MissionStatus.Error,
-                                Data = new JObject(new JProperty("message", string.Format("下载{0}文件失败", Url))),
+                                Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileDownloadFail, Url))),
                             });
                         }
                     }
@@ -110,7 +110,7 @@ namespace CaldeDor.Prototype.Mission
                 this.OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", string.Format("下载{0}文件失败", Url))),
+                    Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileDownloadFail, Url))),
                 });
             }
             catch (Exception e)
@@ -121,7 +121,7 @@ namespace CaldeDor.Prototype.Mission
                 this.OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", "内部错误")),
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError)),
                 });
             }
         }

@@ -116,7 +116,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "必要的参数未传或为空")
+                            new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)
                         )
                     });
 
@@ -143,7 +143,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "文件格式错误")
+                            new JProperty("message", MissionMessage.FileFormatError)
                         )
                     });
 
@@ -158,7 +158,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", string.Format("文件名长度超过{0}个字节", 255))
+                            new JProperty("message", string.Format(MissionMessage.FileNameLengthExceed, 255))
                         )
                     });
 
@@ -172,7 +172,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")
+                            new JProperty("message", MissionMessage.OfficeNotInstalled)
                         )
                     });
 
@@ -225,7 +225,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "内部错误")
+                        new JProperty("message", MissionMessage.ExceptionError)
                     )
                 });
             }
@@ -317,7 +317,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "操作已取消")
+                            new JProperty("message", MissionMessage.OperationCanceled)
                         )
                     });
                 }
@@ -482,7 +482,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Success,
                     Data = new JObject(
-                        new JProperty("message", "文件未修改")
+                        new JProperty("message", MissionMessage.FileNotModified)
                     )
                 });
             }
@@ -521,7 +521,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", string.Format("下载{0}文件失败", string.Empty)))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileDownloadFail, string.Empty)))
                     });
 
                     return;
@@ -590,7 +590,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", string.Format("上传{0}文件失败", string.Empty)))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileUploadFail, string.Empty)))
                     });
                 }
 

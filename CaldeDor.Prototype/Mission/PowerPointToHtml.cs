@@ -58,7 +58,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -68,7 +68,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "文件格式错误"))
+                        Data = new JObject(new JProperty("message", MissionMessage.FileFormatError))
                     });
                     return;
                 }
@@ -78,7 +78,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"{FilePath}文件已打开"))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileOpened, FilePath)))
                     });
                     return;
                 }
@@ -88,7 +88,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"文件名长度超过{255}个字节"))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileNameLengthExceed, 255)))
                     });
                     return;
                 }
@@ -98,7 +98,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"Microsoft Office与Kingsoft Office均未安装"))
+                        Data = new JObject(new JProperty("message", MissionMessage.OfficeNotInstalled))
                     });
                     return;
                 }
@@ -119,7 +119,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

@@ -79,7 +79,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -95,7 +95,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "文件格式错误"))
+                        Data = new JObject(new JProperty("message", MissionMessage.FileFormatError))
                     });
                     return;
                 }
@@ -113,7 +113,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"下载{String.Empty}文件失败"))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileDownloadFail, String.Empty)))
                     });
                     return;
                 }
@@ -128,7 +128,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Success,
-                    Data = new JObject(new JProperty("message", $"文件已保存到{FilePath}"))
+                    Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileExportTo, FilePath)))
                 });
             }
             catch (Exception e)
@@ -137,7 +137,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

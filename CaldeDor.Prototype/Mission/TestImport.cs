@@ -61,7 +61,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -71,7 +71,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "文件格式错误"))
+                        Data = new JObject(new JProperty("message", MissionMessage.FileFormatError))
                     });
                     return;
                 }
@@ -87,7 +87,7 @@ namespace CaldeDor.Prototype.Mission
                         OnMissionComplete(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
-                            Data = new JObject(new JProperty("message", "文件格式错误"))
+                            Data = new JObject(new JProperty("message", MissionMessage.FileFormatError))
                         });
                         return;
                     }
@@ -99,7 +99,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", $"处理{String.Empty}文件失败"))
+                        Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileHandleFail, String.Empty)))
                     });
                     return;
                 }
@@ -121,7 +121,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

@@ -139,7 +139,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -157,7 +157,7 @@ namespace CaldeDor.Prototype.Mission
                         OnMissionComplete(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
-                            Data = new JObject(new JProperty("message", $"{"传入的json"}文件不存在"))
+                            Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileNotExisted, "传入的json")))
                         });
                         return;
                     }
@@ -178,7 +178,7 @@ namespace CaldeDor.Prototype.Mission
                             OnMissionComplete(this, new MissionCompleteEventArgs()
                             {
                                 Status = MissionStatus.Error,
-                                Data = new JObject(new JProperty("message", $"{"传入的xml"}文件不存在"))
+                                Data = new JObject(new JProperty("message", string.Format(MissionMessage.FileNotExisted, "传入的xml")))
                             });
                             return;
                         }
@@ -197,7 +197,7 @@ namespace CaldeDor.Prototype.Mission
                         OnMissionComplete(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
-                            Data = new JObject(new JProperty("message", $"{"K12ScorePaper"}应用程序未安装"))
+                            Data = new JObject(new JProperty("message", string.Format(MissionMessage.ApplicationRequiredNotInstalled, "K12ScorePaper")))
                         });
                         return;
                     }
@@ -230,7 +230,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Success,
-                    Data = new JObject(new JProperty("message", $"操作已完成"))
+                    Data = new JObject(new JProperty("message", MissionMessage.OperationCompleted))
                 });
             }
             catch (Exception e)
@@ -239,7 +239,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

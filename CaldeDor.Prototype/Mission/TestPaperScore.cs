@@ -115,7 +115,7 @@ namespace CaldeDor.Prototype.Mission
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Error,
-                        Data = new JObject(new JProperty("message", "必要的参数未传或为空"))
+                        Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty))
                     });
                     return;
                 }
@@ -128,7 +128,7 @@ namespace CaldeDor.Prototype.Mission
                         OnMissionComplete(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
-                            Data = new JObject(new JProperty("message", $"{"K12ScorePaper"}应用程序未安装"))
+                            Data = new JObject(new JProperty("message", string.Format(MissionMessage.ApplicationRequiredNotInstalled, "K12ScorePaper")))
                         });
                         return;
                     }
@@ -156,7 +156,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Success,
-                    Data = new JObject(new JProperty("message", $"操作已完成"))
+                    Data = new JObject(new JProperty("message", MissionMessage.OperationCompleted))
                 });
             }
             catch (Exception e)
@@ -165,7 +165,7 @@ namespace CaldeDor.Prototype.Mission
                 OnMissionComplete(this, new MissionCompleteEventArgs()
                 {
                     Status = MissionStatus.Error,
-                    Data = new JObject(new JProperty("message", $"内部错误"))
+                    Data = new JObject(new JProperty("message", MissionMessage.ExceptionError))
                 });
             }
         }

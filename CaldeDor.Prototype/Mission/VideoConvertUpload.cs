@@ -107,19 +107,19 @@ namespace CaldeDor.Prototype.Mission
                 // conversion is started.
                 if (!MissionCheckParam())
                 {
-                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", "必要的参数未传或为空")) });
+                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)) });
                     return;
                 }
 
                 if (!FileFormat.IsFormat<VideoFormat>(FilePath))
                 {
-                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", "文件格式错误")) });
+                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", MissionMessage.FileFormatError)) });
                     return;
                 }
 
                 if (Misc.IsFileIsUsed(FilePath))
                 {
-                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", String.Format("{0}文件已打开", FilePath))) });
+                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", String.Format(MissionMessage.FileOpened, FilePath))) });
                     return;
                 }
 
@@ -140,7 +140,7 @@ namespace CaldeDor.Prototype.Mission
             {
                 ExceptionLog.Log(e);
 
-                OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", "内部错误")) });
+                OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", MissionMessage.ExceptionError)) });
             }
         }
         #endregion
@@ -180,7 +180,7 @@ namespace CaldeDor.Prototype.Mission
             // the default, so pressing Enter keeps the dialog open.
             if ((ffmpegWrapper != null && ffmpegWrapper.IsWorking) || (chunkedUpload != null && chunkedUpload.IsWorking))
             {
-                if (MessageBox.Show("正在转码/上传，退出将丢失所有进度", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Cancel)
+                if (MessageBox.Show(MissionNotification.MissionConvertUpload, "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Cancel)
                 {
                     e.Cancel = true;
 
@@ -204,7 +204,7 @@ namespace CaldeDor.Prototype.Mission
                     chunkedUpload.Dispose();
                 }
 
-                OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", "操作已取消")) });
+                OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", MissionMessage.OperationCanceled)) });
             }
         }
 
@@ -299,7 +299,7 @@ namespace CaldeDor.Prototype.Mission
                 }
                 else
                 {
-                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", String.Format("上传{0}文件失败", string.Empty))) });
+                    OnMissionComplete(this, new MissionCompleteEventArgs() { Status = MissionStatus.Error, Data = new JObject(new JProperty("message", String.Format(MissionMessage.FileUploadFail, string.Empty))) });
                 }
 
                 // Runs after either outcome: it fills the bar and enables timerClose, whose 1000

@@ -56,7 +56,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "必要的参数未传或为空")
+                            new JProperty("message", MissionMessage.EssentialParamNullOrEmpty)
                             ),
                     });
                     return;
@@ -68,7 +68,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "文件格式错误")
+                            new JProperty("message", MissionMessage.FileFormatError)
                             ),
                     });
                     return;
@@ -80,7 +80,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", string.Format("{0}文件已打开", FilePath))
+                            new JProperty("message", string.Format(MissionMessage.FileOpened, FilePath))
                             ),
                     });
                     return;
@@ -92,7 +92,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", string.Format("文件名长度超过{0}个字节", 255))
+                            new JProperty("message", string.Format(MissionMessage.FileNameLengthExceed, 255))
                             ),
                     });
                     return;
@@ -104,7 +104,7 @@ namespace CaldeDor.Prototype.Mission
                     {
                         Status = MissionStatus.Error,
                         Data = new JObject(
-                            new JProperty("message", "Microsoft Office与Kingsoft Office均未安装")
+                            new JProperty("message", MissionMessage.OfficeNotInstalled)
                             ),
                     });
                     return;
@@ -113,13 +113,13 @@ namespace CaldeDor.Prototype.Mission
                 if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.KingsoftOffice
                     || (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice && OfficeArtisan.MicrosoftOfficeVersion < MicrosoftOfficeVersion.V2007))
                 {
-                    if (MessageBox.Show(ForegroundWindow.CurrentWindow, "当前选择的Office厂商或版本，不支持将Microsoft Office OMath对象转为MathML，文档中的OMath对象部分将转为图片\r\n\r\n* 在Microsoft Office 2007以上支持", "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
+                    if (MessageBox.Show(ForegroundWindow.CurrentWindow, MissionNotification.MissionWordToHtml, "注意", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
                     {
                         OnMissionComplete.Invoke(this, new MissionCompleteEventArgs()
                         {
                             Status = MissionStatus.Error,
                             Data = new JObject(
-                                new JProperty("message", "操作已取消")
+                                new JProperty("message", MissionMessage.OperationCanceled)
                                 ),
                         });
                         return;
@@ -161,7 +161,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Error,
                     Data = new JObject(
-                        new JProperty("message", "内部错误")
+                        new JProperty("message", MissionMessage.ExceptionError)
                         ),
                 });
             }
