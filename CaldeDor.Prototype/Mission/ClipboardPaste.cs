@@ -43,22 +43,22 @@ namespace CaldeDor.Prototype.Mission
                     wordFile = wordOperator.ClipboardSaveWord();
                 }
 
-                bool isKs = false;
+                bool retry = false;
                 string html = String.Empty;
                 int i = 0;
                 if (wordFile != String.Empty)
                 {
                     using (WordOperator wordOperator = new WordOperator(wordFile, false))
                     {
-                        html = wordOperator.WordToHtml(ref isKs);
+                        html = wordOperator.WordToHtml(ref retry);
                     }
 
                     //便于从wps转到office，检查乱码
-                    while (isKs && i < 3)
+                    while (retry && i < 3)
                     {
                         using (WordOperator wordOperator = new WordOperator(wordFile, false))
                         {
-                            html = wordOperator.WordToHtml(ref isKs);
+                            html = wordOperator.WordToHtml(ref retry);
                         }
                         i++;
                     }

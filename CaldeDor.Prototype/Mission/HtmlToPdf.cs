@@ -97,9 +97,9 @@ namespace CaldeDor.Prototype.Mission
                     return;
                 }
 
-                using (var wb = new WordOperator())
+                using (var wordOperator = new WordOperator())
                 {
-                    wb.HtmlToPdf(FilePath, Html);
+                    wordOperator.HtmlToPdf(FilePath, Html);
                     OnMissionComplete(this, new MissionCompleteEventArgs()
                     {
                         Status = MissionStatus.Success,

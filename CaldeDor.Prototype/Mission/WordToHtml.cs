@@ -126,20 +126,20 @@ namespace CaldeDor.Prototype.Mission
                     }
                 }
 
-                bool flag = false;
-                string filePath = string.Empty;
+                bool retry = false;
+                string html = string.Empty;
                 int i = 0;
 
                 using (WordOperator wordHelper = new WordOperator(FilePath, false))
                 {
-                    filePath = wordHelper.WordToHtml(ref flag);
+                    html = wordHelper.WordToHtml(ref retry);
                 }
 
-                while (flag && i < 3)
+                while (retry && i < 3)
                 {
                     using (WordOperator wordHelper = new WordOperator(FilePath, false))
                     {
-                        filePath = wordHelper.WordToHtml(ref flag);
+                        html = wordHelper.WordToHtml(ref retry);
                     }
 
                     i++;
@@ -149,7 +149,7 @@ namespace CaldeDor.Prototype.Mission
                 {
                     Status = MissionStatus.Success,
                     Data = new JObject(
-                        new JProperty("html", filePath)
+                        new JProperty("html", html)
                         ),
                 });
             }
