@@ -214,7 +214,7 @@ namespace CaldeDor.Prototype.Mission
 				{
 					// Example: 30,000 ms processed of 120,000 ms gives 25, so the bar shows 25 and
 					// the label shows 25.00%; at most 100, and 0 when the total is unknown.
-					var progress = e.TotalDuration.TotalMilliseconds > 0 ? Math.Min((((Double)e.ProcessedDuration.TotalMilliseconds) / e.TotalDuration.TotalMilliseconds) * 100d, 100d) : 0d;
+					var progress = e.TotalDuration.TotalMilliseconds > 0 ? Math.Min((e.ProcessedDuration.TotalMilliseconds / e.TotalDuration.TotalMilliseconds) * 100d, 100d) : 0d;
 					progressBarConvert.Value = Convert.ToInt32(progress);
 					labelConvert.Text = String.Format("正在转码....{0}", Math.Round(progress, 2).ToString("F2") + "%");
 				}));
