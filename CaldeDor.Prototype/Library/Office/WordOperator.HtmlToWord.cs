@@ -15,28 +15,26 @@ namespace CaldeDor.Prototype.Library.Office
 		{
 			string fileNameNoExt = Path.GetFileNameWithoutExtension(filePath);
 			string fileExt = Path.GetExtension(filePath);
-			string zipFilePath = filePath;
+			string originalFilePath = filePath;
 
-			bool existFile = false;
+			bool freeNameFound = false;
 			int existFileCount = 1;
-			while (!existFile)
+			while (!freeNameFound)
 			{
 				if (File.Exists(filePath))
 				{
-					filePath = zipFilePath.Replace(fileNameNoExt + fileExt
+					filePath = originalFilePath.Replace(fileNameNoExt + fileExt
 						, fileNameNoExt + "_" + existFileCount + fileExt);
 
 					existFileCount++;
 					continue;
 				}
 
-				existFile = true;
-				continue;
+				freeNameFound = true;
 			}
 
 			// check and add a item in cache
-			string add = Cache.AddItem();
-			string cacheFolder = add;
+			string cacheFolder = Cache.AddItem();
 			string docFilePath = cacheFolder + Guid.NewGuid().ToString() + ".html";
 			string imgFolder = cacheFolder + Guid.NewGuid().ToString();
 			if (!Directory.Exists(imgFolder))

@@ -1,4 +1,3 @@
-// Library\Office\WordOperator.cs
 using HtmlAgilityPack;
 using System;
 using System.Collections.Concurrent;
@@ -57,7 +56,7 @@ namespace CaldeDor.Prototype.Library.Office
             progID = OfficeArtisan.GetComponentProgID(officeComponentName);
             this.filePath = filePath;
 
-            // For the Peacock artisan, file validation is turned off and the file's alternate
+            // For Microsoft Office, file validation is turned off and the file's alternate
             // streams are deleted and re-trusted before opening; Dispose calls UnTrust on the same
             // path afterwards.
             if (OfficeArtisan.SelectedOfficeArtisan == SelectedOfficeArtisan.MicrosoftOffice)
