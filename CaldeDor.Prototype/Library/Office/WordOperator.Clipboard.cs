@@ -96,7 +96,7 @@ namespace CaldeDor.Prototype.Library.Office
             WordNormalWebStyleLineSpaceZero();
 
             /* 프레임 닫기 */
-            WordFrameDelete();
+            WordFrameParagraphFormatReset();
 
             /* 병음(拼音) 치환 */
             WordPinyinToMustache();

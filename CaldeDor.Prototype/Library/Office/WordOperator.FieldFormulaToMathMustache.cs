@@ -30,23 +30,23 @@ namespace CaldeDor.Prototype.Library.Office
 
                     System.Threading.Thread.Sleep(80);
 
-                    while (isComplete == false && retryCount <= 5)
+                    while (isComplete == false && retryCount <= MaxCoverTime)
                     {
                         try                        
                         {             
                             field.Select();
                             wordApp.Selection.Copy();
 
-                            using (EquationConverter wmf = new EquationConverter())
-                                if(wmf.Convert(new EquationInputClipboardEmbeddedObject(), new EquationOutputClipboardText("MathJax-MathML.tdl")))
+                            using (EquationConverter converter = new EquationConverter())
+                                if(converter.Convert(new EquationInputClipboardEmbeddedObject(), new EquationOutputClipboardText("MathJax-MathML.tdl")))
                                 {
                                     string mathML = mt.GetContent(mt.Clean(Clipboard.GetText()));
                                     mathML = string.Format(MathTag, mathML, "inline");
                                     mathML = WordFieldFormulaPostReplace(mathML).Replace("<mi>e</mi><mi>q</mi>", "");
-                                    string randomMustache = string.Format(MathMustache, MathDict.Count);
+                                    string mathKey = string.Format(MathMustache, MathDict.Count);
 
 
-                                    MathDict.Add(randomMustache, mathML);
+                                    MathDict.Add(mathKey, mathML);
 
 
                                     wordApp.Selection.Delete();
@@ -57,7 +57,7 @@ namespace CaldeDor.Prototype.Library.Office
                                     wordApp.Selection.Font.DoubleStrikeThrough = false;
                                     wordApp.Selection.Font.Subscript = false;
                                     wordApp.Selection.Font.Superscript = false;
-                                    wordApp.Selection.TypeText(randomMustache);
+                                    wordApp.Selection.TypeText(mathKey);
 
                                     isComplete = true;
                                 }                     

@@ -6,7 +6,7 @@ namespace CaldeDor.Prototype.Library.Office
     {
         private dynamic WordGetStyle(string nameLocal)
         {
-            foreach (dynamic style in ((dynamic)wordDoc).Styles)
+            foreach (dynamic style in wordDoc.Styles)
             {
                 if (style.NameLocal == nameLocal)
                 {

@@ -21,8 +21,7 @@ namespace CaldeDor.Prototype.Library.Office
     {
         private void HtmlReplaceWithEQ(string cache)
         {
-            Dictionary<string, string> dic = MathDict;
-            foreach (KeyValuePair<string,string> kv in dic)
+            foreach (KeyValuePair<string,string> kv in MathDict)
             {
                 string s = MathML.AddEqFormater(kv.Value);
                 string filePath = cache + kv.Key + ".txt";
@@ -35,7 +34,7 @@ namespace CaldeDor.Prototype.Library.Office
                 wordApp.Selection.Find.Text = kv.Key;
                 Thread.Sleep(5);
                 bool success = false;
-                for (int i = 0; !success && i <= 5; i++)
+                for (int i = 0; !success && i <= MaxCoverTime; i++)
                 {
                     try
                     {

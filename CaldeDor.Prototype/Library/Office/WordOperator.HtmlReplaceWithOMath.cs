@@ -27,7 +27,7 @@ namespace CaldeDor.Prototype.Library.Office
                     if (wordApp.Selection.Find.Found) {
                         bool ret = false;
                         bool deleted = false;
-                        for (int i = 0; !ret && i <= 5; i++) {
+                        for (int i = 0; !ret && i <= MaxCoverTime; i++) {
                             try {
                                 System.Windows.Forms.Clipboard.Clear();
                                 System.Windows.Forms.Clipboard.SetText(omath);

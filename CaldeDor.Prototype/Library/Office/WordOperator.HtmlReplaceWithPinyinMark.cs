@@ -10,7 +10,7 @@ namespace CaldeDor.Prototype.Library.Office
     {
         private void HtmlReplaceWithPinyinMark()
         {
-            var regex2 = new Regex(@"<pinyin pinyin=""(?<pinyin>.*?)"">(?<text>.*?)</pinyin>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var pinyinRegex = new Regex(@"<pinyin pinyin=""(?<pinyin>.*?)"">(?<text>.*?)</pinyin>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (var kv in PinyinDict)
             {
                 wordApp.Selection.Find.ClearFormatting();
@@ -20,7 +20,7 @@ namespace CaldeDor.Prototype.Library.Office
                     wordApp.Selection.Find.Execute(Type.Missing, false, false, false, false, false, true, 1, true, Type.Missing, 0);
                     if (wordApp.Selection.Find.Found)
                     {
-                        var match = regex2.Match(kv.Value);
+                        var match = pinyinRegex.Match(kv.Value);
                         if (match.Success)
                         {
                             wordApp.Selection.Text = match.Groups["text"].Value;

@@ -17,9 +17,9 @@ namespace CaldeDor.Prototype.Library.Office
                 if ((shape.Type == 1 || shape.Type == 2) && shape.OLEFormat.ClassType.Contains("Equation"))
                 {
                     bool success = false;
-                    int c = 0;
+                    int attemptCount = 0;
                     System.Threading.Thread.Sleep(80);
-                    while (!success && c <= 5)
+                    while (!success && attemptCount <= MaxCoverTime)
                     {
 
                         try
@@ -57,7 +57,7 @@ namespace CaldeDor.Prototype.Library.Office
                         {
 
                         }
-                        c++;
+                        attemptCount++;
                     }
                 }
             }

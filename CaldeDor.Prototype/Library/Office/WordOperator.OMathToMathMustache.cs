@@ -9,19 +9,18 @@ namespace CaldeDor.Prototype.Library.Office
         private void WordOMathToMathMustache()
         {
             wordApp.Options.OMathCopyLF = false;
-            foreach (dynamic oMaths in wordDoc.OMaths)
+            foreach (dynamic oMath in wordDoc.OMaths)
             {
-                bool flag = false;
+                bool success = false;
                 int count = 0;
                 System.Threading.Thread.Sleep(80);
-                while (flag == false && count <= 5)
+                while (success == false && count <= MaxCoverTime)
                 {
                     try
                     {
-                        oMaths.Range.Select();
+                        oMath.Range.Select();
                         wordApp.Selection.Copy();
-                        string clipboard;
-                        clipboard = Utility.MathML.GetContent(Utility.MathML.Clean(Utility.Retry.Excute<string>(() => {
+                        string clipboard = Utility.MathML.GetContent(Utility.MathML.Clean(Utility.Retry.Excute<string>(() => {
                             if (System.Windows.Forms.Clipboard.GetText() == string.Empty)
                             {
                                 throw new Exception();
@@ -32,7 +31,7 @@ namespace CaldeDor.Prototype.Library.Office
                             }
                         }, 10)));
 
-                        if (oMaths.Type == 0)
+                        if (oMath.Type == 0)
                         {
                             clipboard = string.Format(MathTag, clipboard, "block");
                         }
@@ -56,7 +55,7 @@ namespace CaldeDor.Prototype.Library.Office
 
                         wordApp.Selection.TypeText(key);
 
-                        flag = true;
+                        success = true;
                     }
                     catch (Exception)
                     {

@@ -35,7 +35,7 @@ namespace CaldeDor.Prototype.Library.Office
         }
 
         /// <summary>文本框 - 重置段落格式</summary>
-        private void WordFrameDelete()
+        private void WordFrameParagraphFormatReset()
         {
             foreach (var item in wordDoc.Frames)
             {

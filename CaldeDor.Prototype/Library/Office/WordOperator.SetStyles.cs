@@ -20,7 +20,7 @@ namespace CaldeDor.Prototype.Library.Office
                 styleContent.Font.NameAscii = "微软雅黑";
                 styleContent.Font.NameOther = "微软雅黑";
                 styleContent.Font.Size = 10.5;
-                styleContent.ParagraphFormat.LineSpacingRule = 0; //EWordLineSpacingRule_Enum.wdLineSpaceSingle
+                styleContent.ParagraphFormat.LineSpacingRule = 0; //WdLineSpacing.wdLineSpaceSingle
             }
 
             //设置"标题1"默认样式

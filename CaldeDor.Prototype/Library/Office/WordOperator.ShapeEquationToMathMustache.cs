@@ -19,7 +19,7 @@ namespace CaldeDor.Prototype.Library.Office
                         var success = false;
                         var attemptCount = 0;
                         Thread.Sleep(80);
-                        while (!success && attemptCount <= 5)
+                        while (!success && attemptCount <= MaxCoverTime)
                         {
                             try
                             {

@@ -22,7 +22,7 @@ namespace CaldeDor.Prototype.Library.Office
             string tempFolder = uid + name + ".files";
 
             WordNormalWebStyleLineSpaceZero();
-            WordFrameDelete();
+            WordFrameParagraphFormatReset();
             WordPinyinToMustache();
             WordFieldFormulaToMathMustache();
             if (Utility.OfficeArtisan.SelectedOfficeArtisan == Utility.SelectedOfficeArtisan.MicrosoftOffice && Utility.OfficeArtisan.MicrosoftOfficeVersion >= Utility.MicrosoftOfficeVersion.V2007)
