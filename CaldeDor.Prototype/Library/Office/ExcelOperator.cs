@@ -151,24 +151,24 @@ namespace CaldeDor.Prototype.Library.Office
         /// </summary>
         public string ExcelToHtml(string sheetName)
         {
-            var id = Cache.AddItem();
+            var cacheFolder = Cache.AddItem();
             string fileName = Path.GetFileNameWithoutExtension(filePath);
-            string strHtml = id + fileName + ".html";
+            string htmlFilePath = cacheFolder + fileName + ".html";
 
             excelWbk.Worksheets[sheetName].Copy();
             dynamic sheetWbk = excelApp.ActiveWorkbook;
             sheetWbk.WebOptions.Encoding = 65001;
             // 44 = xlHtml
-            sheetWbk.SaveAs(strHtml, 44);
+            sheetWbk.SaveAs(htmlFilePath, 44);
             sheetWbk.Close(false);
 
             string content;
             using (HtmlSanitizer hs = new HtmlSanitizer())
             {
-                content = hs.SanitizeFile(strHtml, Encoding.UTF8);
+                content = hs.SanitizeFile(htmlFilePath, Encoding.UTF8);
             }
 
-            return Misc.HtmlImageSourceToBase64String(content, id + fileName + ".files");
+            return Misc.HtmlImageSourceToBase64String(content, cacheFolder + fileName + ".files");
         }
     }
 }

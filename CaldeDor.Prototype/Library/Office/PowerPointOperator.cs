@@ -138,13 +138,13 @@ namespace CaldeDor.Prototype.Library.Office
 
         public string PowerPointToHtml()
         {
-            var id = Cache.AddItem();
+            var cacheFolder = Cache.AddItem();
             string fileName = Path.GetFileNameWithoutExtension(powerPointPre.FullName);
 
-            string strPath = id + fileName + ".files";
-            if (!Directory.Exists(strPath))
+            string imageFolder = cacheFolder + fileName + ".files";
+            if (!Directory.Exists(imageFolder))
             {
-                Directory.CreateDirectory(strPath);
+                Directory.CreateDirectory(imageFolder);
             }
 
             int width = (int)(Convert.ToInt32(powerPointPre.PageSetup.SlideWidth) * 96 / 72);
@@ -155,9 +155,9 @@ namespace CaldeDor.Prototype.Library.Office
             foreach (dynamic s in powerPointPre.Slides)
             {
                 index++;
-                string str = strPath + "\\" + string.Format("page{0}.png", index);
-                s.Export(str, "png");
-                strHtml += string.Format("<img width=\"{0}\" height=\"{1}\" src=\"data:image/png;base64,{2}\">", width, height, str.BitmapToBase64String());
+                string imagePath = imageFolder + "\\" + string.Format("page{0}.png", index);
+                s.Export(imagePath, "png");
+                strHtml += string.Format("<img width=\"{0}\" height=\"{1}\" src=\"data:image/png;base64,{2}\">", width, height, imagePath.BitmapToBase64String());
             }
             strHtml += "</p>";
 

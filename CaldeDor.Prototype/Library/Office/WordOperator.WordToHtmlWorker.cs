@@ -16,10 +16,10 @@ namespace CaldeDor.Prototype.Library.Office
             try { wordDoc.Convert(); } catch { } 
 
             
-            string uid = Utility.Cache.AddItem();
+            string cacheFolder = Utility.Cache.AddItem();
 
-            string tempHtml = uid + name + ".html";
-            string tempFolder = uid + name + ".files";
+            string tempHtml = cacheFolder + name + ".html";
+            string tempFolder = cacheFolder + name + ".files";
 
             WordNormalWebStyleLineSpaceZero();
             WordFrameParagraphFormatReset();
