@@ -116,24 +116,24 @@ namespace CaldeDor.Prototype.Utility
 
         private static bool IsProgIDCreatable(string progID, string through)
         {
-            RegistryKey localMachine, currentUser;
+            RegistryKey registry32, registry64;
             if (through == "LocalMachine")
             {
-                localMachine = localMachine32;
-                currentUser = localMachine64;
+                registry32 = localMachine32;
+                registry64 = localMachine64;
             }
             else if (through == "CurrentUser")
             {
-                localMachine = currentUser32;
-                currentUser = currentUser64;
+                registry32 = currentUser32;
+                registry64 = currentUser64;
             }
             else
             {
                 return false;
             }
 
-            using (RegistryKey progIDKey = localMachine.OpenSubKey(@"Software\Classes\" + progID + @"\CLSID") ??
-                                             currentUser.OpenSubKey(@"Software\Classes\" + progID + @"\CLSID"))
+            using (RegistryKey progIDKey = registry32.OpenSubKey(@"Software\Classes\" + progID + @"\CLSID") ??
+                                             registry64.OpenSubKey(@"Software\Classes\" + progID + @"\CLSID"))
             {
                 if (progIDKey == null)
                 {
@@ -167,8 +167,8 @@ namespace CaldeDor.Prototype.Utility
                     default:
                         break;
                 }
-                using (RegistryKey clsIDKey = localMachine.OpenSubKey(@"Software\Classes\CLSID\" + clsID + @"\LocalServer32") ??
-                                              currentUser.OpenSubKey(@"Software\Classes\CLSID\" + clsID + @"\LocalServer32"))
+                using (RegistryKey clsIDKey = registry32.OpenSubKey(@"Software\Classes\CLSID\" + clsID + @"\LocalServer32") ??
+                                              registry64.OpenSubKey(@"Software\Classes\CLSID\" + clsID + @"\LocalServer32"))
                 {
                     if (clsIDKey == null)
                     {
@@ -179,8 +179,8 @@ namespace CaldeDor.Prototype.Utility
                     {
                         return false;
                     }
-                    Match localMachinePath = Regex.Match(localServer32Path, @"[a-zA-Z]:\\[\s\S]*?\.exe", RegexOptions.IgnoreCase);
-                    if (localMachinePath.Success && File.Exists(localMachinePath.Value))
+                    Match exePath = Regex.Match(localServer32Path, @"[a-zA-Z]:\\[\s\S]*?\.exe", RegexOptions.IgnoreCase);
+                    if (exePath.Success && File.Exists(exePath.Value))
                     {
                         return true;
                     }
