@@ -108,7 +108,7 @@ namespace CaldeDor.Prototype.Utility
         public static extern int VirtualFreeEx(IntPtr hProcess, IntPtr lpAddress, int dwSize, int dwFreeType);
 
         [DllImport(Kernel32, CharSet = CharSet.Auto, SetLastError = false)]
-        public static extern bool ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, int nSize, ref UInt32 vNumberOfBytesRead);
+        public static extern bool ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, IntPtr lpBuffer, int nSize, ref UInt32 lpNumberOfBytesRead);
         #endregion
 
         #region GDI方法

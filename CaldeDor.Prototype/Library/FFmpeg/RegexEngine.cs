@@ -157,7 +157,7 @@ namespace CaldeDor.Prototype.Library.FFmpeg
         public static bool IsConvertStopData(string data)
         {
             Match ms = ConvertStopRegex[ConvertStopEnum.StopFlag].Match(data);
-            return ms.Success ? true : false;
+            return ms.Success;
         }
     }
 }

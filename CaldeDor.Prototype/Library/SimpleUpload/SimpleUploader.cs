@@ -92,9 +92,7 @@ namespace CaldeDor.Prototype.Library.SimpleUpload {
 			webClient.Headers.Add("Content-Type", "multipart/form-data; boundary=" + boundary);
 
 			byte[] buffer;
-			byte[] content;
-
-			content = MergeContent();
+			byte[] content = MergeContent();
 
 			try {
 				buffer = webClient.UploadData(url, content);
